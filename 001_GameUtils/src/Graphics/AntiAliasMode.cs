@@ -1,0 +1,11 @@
+namespace GameUtils.Graphics
+{
+    /// <summary>
+    /// Aliased is the first member, so it is the default value.
+    /// </summary>
+    public enum AntiAliasMode
+    {
+        Aliased,
+        AntiAlias
+    }
+}

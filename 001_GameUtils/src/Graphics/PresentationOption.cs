@@ -1,0 +1,11 @@
+namespace GameUtils.Graphics
+{
+    /// <summary>
+    /// Immediately is the first member, so it is the default value.
+    /// </summary>
+    public enum PresentationOption
+    {
+        Immediately,
+        Limited
+    }
+}
