@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using GameUtils.Math;
-using GameUtils.IO;
 
 using Vector2 = GameUtils.Math.Vector2;
 
