@@ -88,8 +88,8 @@ namespace GameUtils.Renderers.Gdi
         {
             get
             {
-                // UltraBold, Black and Heavy are all stored as the Bold flag, so they read back
-                // here as Bold.
+                // ExtraBold and Black are stored as the Bold flag too, so they read back here as
+                // Bold.
                 if ((style & G.FontStyle.Bold) == G.FontStyle.Bold)
                 {
                     return FontWeight.Bold;

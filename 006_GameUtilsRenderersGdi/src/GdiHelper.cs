@@ -90,7 +90,7 @@ namespace GameUtils.Renderers.Gdi
         /// Konvertiert <see cref="GameUtils.Graphics.FontStyle"/> und <see cref="GameUtils.Graphics.FontWeight"/> in einen <see cref="G.FontStyle"/>.
         /// </summary>
         /// <param name="style">Liste von Schriftstilen. Es wird nur <see cref="GameUtils.Graphics.FontStyle.Italic"/> unterstützt.</param>
-        /// <param name="weight">Schriftdicke. Es werden nur <see cref="GameUtils.Graphics.FontWeight.Bold"/>, <see cref="GameUtils.Graphics.FontWeight.UltraBold"/>, <see cref="GameUtils.Graphics.FontWeight.Black"/> und <see cref="GameUtils.Graphics.FontWeight.Heavy"/> unterstützt.</param>
+        /// <param name="weight">Schriftdicke. Es werden nur <see cref="GameUtils.Graphics.FontWeight.Bold"/>, <see cref="GameUtils.Graphics.FontWeight.ExtraBold"/> und <see cref="GameUtils.Graphics.FontWeight.Black"/> unterstützt.</param>
         /// <returns><see cref="System.Drawing.FontStyle"/>.</returns>
         public static System.Drawing.FontStyle GetFontStyle(GameUtils.Graphics.FontStyle style, FontWeight weight)
         {
@@ -101,7 +101,7 @@ namespace GameUtils.Renderers.Gdi
             {
                 fontStyle = G.FontStyle.Italic;
             }
-            if (weight == FontWeight.Bold || weight == FontWeight.UltraBold || weight == FontWeight.Black || weight == FontWeight.Heavy)
+            if (weight == FontWeight.Bold || weight == FontWeight.ExtraBold || weight == FontWeight.Black)
             {
                 fontStyle |= G.FontStyle.Bold;
             }
@@ -174,19 +174,18 @@ namespace GameUtils.Renderers.Gdi
                 case GameUtils.Graphics.InterpolationMode.NearestNeighbor:
                     return G.Drawing2D.InterpolationMode.NearestNeighbor;
 
-                case GameUtils.Graphics.InterpolationMode.Bilinear:
+                case GameUtils.Graphics.InterpolationMode.Linear:
                     return G.Drawing2D.InterpolationMode.Bilinear;
 
-                case GameUtils.Graphics.InterpolationMode.HighQualityBilinear:
+                case GameUtils.Graphics.InterpolationMode.HighQualityLinear:
                     return G.Drawing2D.InterpolationMode.HighQualityBilinear;
 
-                case GameUtils.Graphics.InterpolationMode.Bicubic:
+                case GameUtils.Graphics.InterpolationMode.Cubic:
                     return G.Drawing2D.InterpolationMode.Bicubic;
 
-                case GameUtils.Graphics.InterpolationMode.HighQualityBicubic:
+                case GameUtils.Graphics.InterpolationMode.HighQualityCubic:
                     return G.Drawing2D.InterpolationMode.HighQualityBicubic;
 
-                case GameUtils.Graphics.InterpolationMode.Default:
                 default:
                     return G.Drawing2D.InterpolationMode.Default;
             }

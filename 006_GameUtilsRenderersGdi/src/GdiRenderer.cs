@@ -166,13 +166,13 @@ namespace GameUtils.Renderers.Gdi
             layers = new Stack<GraphicsPath>();
 
             initialized = true;
-            if (presentationOption == PresentationOption.EnableVSync)
+            if (presentationOption == PresentationOption.Limited)
             {
                 enableVSync = true;
                 sw = new Stopwatch();
             }
 
-            enableAntiAlias = antiAliasMode == AntiAliasMode.Enable;
+            enableAntiAlias = antiAliasMode == AntiAliasMode.AntiAlias;
 
             CreateDevice();
         }
@@ -286,7 +286,7 @@ namespace GameUtils.Renderers.Gdi
                 pen.DashCap = GdiHelper.GetDashCap(strokeStyle.Value.DashCap);
                 pen.DashOffset = strokeStyle.Value.DashOffset;
                 pen.DashPattern = strokeStyle.Value.DashPattern;
-                pen.LineJoin = strokeStyle.Value.LineJoin;
+                pen.LineJoin = (System.Drawing.Drawing2D.LineJoin)strokeStyle.Value.LineJoin;
                 pen.MiterLimit = strokeStyle.Value.MiterLimit;
                 pen.DashStyle = GdiHelper.GetDashStyle(strokeStyle.Value.DashStyle);
             }
@@ -531,14 +531,14 @@ namespace GameUtils.Renderers.Gdi
             }
         }
 
-        public override void DrawTexture(Texture texture, Rectangle destRect, Rectangle? sourceRect, float opacity = 1.0f, InterpolationMode interpolationMode = InterpolationMode.Nearest)
+        public override void DrawTexture(Texture texture, Rectangle destRect, Rectangle? sourceRect, float opacity = 1.0f, InterpolationMode interpolationMode = InterpolationMode.NearestNeighbor)
         {
             DrawTextureInner(texture, destRect, sourceRect, opacity, interpolationMode);
         }
 
         public override void DrawTexture(Texture texture, Vector2 pt, float opacity = 1.0f)
         {
-            DrawTextureInner(texture, new Rectangle(pt.X, pt.Y, texture.Width, texture.Height), null, opacity, InterpolationMode.Nearest);
+            DrawTextureInner(texture, new Rectangle(pt.X, pt.Y, texture.Width, texture.Height), null, opacity, InterpolationMode.NearestNeighbor);
         }
 
         private void DrawGeometryInner<T>(GameUtils.Graphics.Geometry geometry, Brush<T> brush, float strokeWidth, StrokeStyle? strokeStyle) where T : GameUtils.Graphics.Data.BrushData

@@ -42,14 +42,14 @@ namespace GameUtils.Renderers.Gdi
 
         protected override HorizontalAlignment HorizontalAlignment
         {
-            get { return format.Alignment; }
-            set { format.Alignment = value; }
+            get { return (HorizontalAlignment)format.Alignment; }
+            set { format.Alignment = (StringAlignment)value; }
         }
 
         protected override VerticalAlignment VerticalAlignment
         {
-            get { return format.LineAlignment; }
-            set { format.LineAlignment = value; }
+            get { return (VerticalAlignment)format.LineAlignment; }
+            set { format.LineAlignment = (StringAlignment)value; }
         }
 
         /// <summary>
@@ -69,13 +69,13 @@ namespace GameUtils.Renderers.Gdi
                         format.FormatFlags |= StringFormatFlags.NoClip;
                         format.FormatFlags |= StringFormatFlags.NoWrap;
                         break;
-                    case WordWrapping.Normal:
+                    case WordWrapping.Wrap:
                         format.FormatFlags &= ~StringFormatFlags.NoClip;
                         format.FormatFlags &= ~StringFormatFlags.NoWrap;
                         break;
-                    // Despite the name, this case sets NoWrap and clears NoClip, so text stays on
-                    // one line and is cut at the layout rectangle.
-                    case WordWrapping.Wrap:
+                    // Clip sets NoWrap and clears NoClip, so text stays on one line and is cut at
+                    // the layout rectangle.
+                    case WordWrapping.Clip:
                         format.FormatFlags &= ~StringFormatFlags.NoClip;
                         format.FormatFlags |= StringFormatFlags.NoWrap;
                         break;

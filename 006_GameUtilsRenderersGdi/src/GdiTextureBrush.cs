@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using GameUtils.Graphics;
 using GameUtils.Graphics.Data;
+using TextureBrush = System.Drawing.TextureBrush;
 
 namespace GameUtils.Renderers.Gdi {
     /// <summary>
@@ -53,7 +54,7 @@ namespace GameUtils.Renderers.Gdi {
                     case System.Drawing.Drawing2D.WrapMode.Tile:
                         return TextureWrapMode.Tile;
                     case System.Drawing.Drawing2D.WrapMode.Clamp:
-                        return TextureWrapMode.Clamp;
+                        return TextureWrapMode.None;
                     default:
                         // GDI+ modes other than Tile and Clamp, including the single-axis flips,
                         // are reported as Mirror.
@@ -62,7 +63,7 @@ namespace GameUtils.Renderers.Gdi {
             }
             set {
                 switch (value) {
-                    case TextureWrapMode.Clamp:
+                    case TextureWrapMode.None:
                         this.brush.WrapMode = System.Drawing.Drawing2D.WrapMode.Clamp;
                         break;
                     case TextureWrapMode.Tile:

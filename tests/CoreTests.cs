@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameUtils.Collections;
+using GameUtils.Logging;
+using GameUtils.Math;
+using Xunit;
+
+namespace GameUtils.Tests
+{
+    public class CoreTests
+    {
+        [Fact]
+        public void SecondRendererIsRefusedUntilTheFirstHandleIsDisposed()
+        {
+            using (var session = new EngineSession())
+            {
+                var second = new RecordingRenderer();
+                Assert.Throws<ArgumentException>(() => GameEngine.RegisterComponent(second));
+
+                session.RendererHandle.Dispose();
+                GameEngine.RegisterComponent(second).Dispose();
+            }
+        }
+
+        private sealed class ListLogger : Logger
+        {
+            public readonly List<string> Lines = new List<string>();
+
+            public ListLogger(LogMessagePriority priority) : base(priority) { }
+
+            public override void SendToOutput(string message)
+            {
+                Lines.Add(message);
+            }
+        }
+
+        [Fact]
+        public void LoggerDropsMessagesBelowItsPriority()
+        {
+            var logger = new ListLogger(LogMessagePriority.Medium);
+            logger.Log("low", LogMessageKind.Information, LogMessagePriority.Low);
+            logger.Log("medium", LogMessageKind.Warning, LogMessagePriority.Medium);
+            logger.Log("high", LogMessageKind.Error, LogMessagePriority.High);
+
+            Assert.Equal(2, logger.Lines.Count);
+            Assert.EndsWith("Warning: medium", logger.Lines[0]);
+            Assert.EndsWith("Error: high", logger.Lines[1]);
+        }
+
+        [Fact]
+        public void LogFileWritesLinesAndSeparatesAppendedSessions()
+        {
+            string path = Path.GetTempFileName();
+            using (var log = new LogFile(path))
+                log.Log("first", LogMessageKind.Information, LogMessagePriority.High);
+            using (var log = new LogFile(path, true))
+                log.Log("second", LogMessageKind.Information, LogMessagePriority.High);
+
+            string[] lines = File.ReadAllLines(path);
+            File.Delete(path);
+            Assert.Equal(6, lines.Length);
+            Assert.EndsWith("first", lines[0]);
+            Assert.True(lines.Skip(1).Take(4).All(line => line.Length == 0));
+            Assert.EndsWith("second", lines[5]);
+        }
+
+        [Fact]
+        public void BufferedLinkedListChangesOnlyOnApplyChanges()
+        {
+            var list = new BufferedLinkedList<int>();
+            var events = new List<string>();
+            list.ItemAdded += (sender, e) => events.Add("+" + e.Item);
+            list.ItemRemoved += (sender, e) => events.Add("-" + e.Item);
+
+            list.Add(1);
+            list.Add(2);
+            Assert.Empty(list);
+            list.ApplyChanges();
+            Assert.Equal(new[] { 1, 2 }, list);
+
+            list.Remove(1);
+            Assert.Equal(new[] { 1, 2 }, list);
+            list.ApplyChanges();
+            Assert.Equal(new[] { 2 }, list);
+            Assert.Equal(new[] { "+1", "+2", "-1" }, events);
+        }
+
+        [Fact]
+        public void IntroTransformScalesAndTurnsTheGearAroundTheSurfaceCenter()
+        {
+            // As the intro on an 800×600 surface: centre, 6 pixels per unit, then the gear at
+            // scale 2 turned by a quarter turn.
+            Matrix2x3 transform = Matrix2x3.Translation(400, 300) * Matrix2x3.Scaling(6);
+            transform *= Matrix2x3.Scaling(2) * Matrix2x3.Rotation(MathHelper.PI / 2);
+
+            Vector2 tooth = new Vector2(20, 0);
+            Vector2 point = transform.ApplyTo(tooth);
+            Assert.Equal(400, point.X, 3);
+            Assert.Equal(300 + 240, point.Y, 3);
+            Assert.Equal(-6 * 2 * MathHelper.Sin(MathHelper.PI / 2), transform[0, 1], 3);
+
+            // The side of a tooth is turned a quarter towards y, as the gear outline expects.
+            Vector2 side = tooth.CrossProduct().Normalize() * 2;
+            Assert.Equal(0, side.X, 5);
+            Assert.Equal(2, side.Y, 5);
+        }
+    }
+}
