@@ -43,16 +43,14 @@ namespace GameUtils.Tests
         }
 
         /// <summary>
-        /// Reads a pixel of the window's client area from the screen.
+        /// Reads the window's client area from the screen.
         /// </summary>
-        public Color ScreenPixel(int x, int y)
+        public Bitmap Capture()
         {
-            using (var bitmap = new Bitmap(1, 1))
-            {
-                using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
-                    graphics.CopyFromScreen(Form.PointToScreen(new Point(x, y)), Point.Empty, new Size(1, 1));
-                return bitmap.GetPixel(0, 0);
-            }
+            var bitmap = new Bitmap(Form.ClientSize.Width, Form.ClientSize.Height);
+            using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+                graphics.CopyFromScreen(Form.PointToScreen(Point.Empty), Point.Empty, bitmap.Size);
+            return bitmap;
         }
 
         public void Dispose()
