@@ -3,12 +3,14 @@ using System.Drawing;
 using System.Windows.Forms;
 using GameUtils;
 using GameUtils.Graphics;
+using GameUtils.Renderers.Direct2D1;
+using GameUtils.Renderers.Direct2D1_1;
 using GameUtils.Renderers.Gdi;
 
 namespace GameUtils.Example
 {
     /// <summary>
-    /// Shows the engine intro in a window: Example.exe [gdi]
+    /// Shows the engine intro in a window: Example.exe [gdi|direct2d1|direct2d1_1]
     /// </summary>
     internal static class Program
     {
@@ -29,6 +31,10 @@ namespace GameUtils.Example
             {
                 case "gdi":
                     return new GdiRenderer();
+                case "direct2d1":
+                    return new Direct2D1Renderer();
+                case "direct2d1_1":
+                    return new Direct2D1_1Renderer();
                 default:
                     throw new ArgumentException("Unknown renderer: " + name);
             }

@@ -100,14 +100,14 @@ namespace GameUtils.Renderers.Direct2D1
             {
                 Hwnd = surface.Handle,
                 PixelSize = new SharpDX.Size2(surface.ClientSize.Width, surface.ClientSize.Height),
-                PresentOptions = presentationOption == PresentationOption.VSync ? SharpDX.Direct2D1.PresentOptions.Immediately :
+                PresentOptions = presentationOption == PresentationOption.Limited ? SharpDX.Direct2D1.PresentOptions.Immediately :
                     SharpDX.Direct2D1.PresentOptions.RetainContents
             };
             target = new D2DWindowRenderTarget(d2dFactory, new SharpDX.Direct2D1.RenderTargetProperties(), hwndProps)
             {
-                AntialiasMode = antiAliasMode == AntiAliasMode.Performance ? D2DAntialiasMode.Aliased :
+                AntialiasMode = antiAliasMode == AntiAliasMode.Aliased ? D2DAntialiasMode.Aliased :
                     D2DAntialiasMode.PerPrimitive,
-                TextAntialiasMode = antiAliasMode == AntiAliasMode.Performance ?
+                TextAntialiasMode = antiAliasMode == AntiAliasMode.Aliased ?
                     D2DTextAntialiasMode.Aliased : D2DTextAntialiasMode.Cleartype,
                 DotsPerInch = new SharpDX.Size2F(96f, 96f)
             };
@@ -174,12 +174,12 @@ namespace GameUtils.Renderers.Direct2D1
             }
 
             var properties = new D2DStrokeStyleProperties();
-            properties.StartCap = strokeStyle.Value.StartCap;
-            properties.EndCap = strokeStyle.Value.EndCap;
-            properties.DashCap = strokeStyle.Value.DashCap;
+            properties.StartCap = (SharpDX.Direct2D1.CapStyle)strokeStyle.Value.StartCap;
+            properties.EndCap = (SharpDX.Direct2D1.CapStyle)strokeStyle.Value.EndCap;
+            properties.DashCap = (SharpDX.Direct2D1.CapStyle)strokeStyle.Value.DashCap;
             properties.DashOffset = strokeStyle.Value.DashOffset;
             properties.MiterLimit = strokeStyle.Value.MiterLimit;
-            properties.LineJoin = strokeStyle.Value.LineJoin;
+            properties.LineJoin = (SharpDX.Direct2D1.LineJoin)strokeStyle.Value.LineJoin;
             switch (strokeStyle.Value.DashStyle)
             {
                 case Graphics.DashStyle.Dash:
@@ -418,11 +418,11 @@ namespace GameUtils.Renderers.Direct2D1
                 // already held.
                 switch (format.HorizontalAlignment)
                 {
-                    case HorizontalAlignment.Left:
+                    case HorizontalAlignment.Leading:
                         dwriteFormat.TextAlignment = DWriteTextAlignment.Leading;
                         break;
 
-                    case HorizontalAlignment.Right:
+                    case HorizontalAlignment.Trailing:
                         dwriteFormat.TextAlignment = DWriteTextAlignment.Trailing;
                         break;
 
@@ -446,7 +446,7 @@ namespace GameUtils.Renderers.Direct2D1
                         break;
                 }
 
-                // Both Clipped and NoWrap disable wrapping here. Clipped differs only by the Clip
+                // Both Clip and NoWrap disable wrapping here. Clip differs only by the Clip
                 // draw option set below.
                 dwriteFormat.WordWrapping = format.WordWrapping == WordWrapping.Wrap ? DWriteWordWrapping.Wrap : DWriteWordWrapping.NoWrap;
             }
@@ -459,7 +459,7 @@ namespace GameUtils.Renderers.Direct2D1
 
             // NoSnap is always set, so text positions are not snapped to whole pixels. This keeps
             // text smooth under transforms.
-            var options = (format != null && format.WordWrapping == WordWrapping.Clipped) ? D2DDrawTextOptions.NoSnap |
+            var options = (format != null && format.WordWrapping == WordWrapping.Clip) ? D2DDrawTextOptions.NoSnap |
                 D2DDrawTextOptions.Clip : D2DDrawTextOptions.NoSnap;
             target.DrawText(text, dwriteFormat, Direct2DHelper.ConvertRectangle(rect), d2dBrush, options);
         }

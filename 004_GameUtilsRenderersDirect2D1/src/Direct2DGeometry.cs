@@ -40,6 +40,19 @@ namespace GameUtils.Renderers.Direct2D1
             }
         }
 
+        protected override void AddArc(Arc arc)
+        {
+            ArcSegment segment = new ArcSegment();
+            segment.Point = new SharpDX.Vector2(arc.EndPoint.X, arc.EndPoint.Y);
+            segment.Size = new Size2F(arc.RadiusX, arc.RadiusY);
+            segment.RotationAngle = arc.RotationAngle;
+            // Both enums share Direct2D's values.
+            segment.SweepDirection = (SharpDX.Direct2D1.SweepDirection)arc.SweepDirection;
+            segment.ArcSize = (ArcSize)arc.ArcMode;
+            sink.AddArc(segment);
+            lastPoint = arc.EndPoint;
+        }
+
         protected override void AddLine(Vector2 point)
         {
             sink.AddLine(new SharpDX.Vector2(point.X, point.Y));
@@ -52,7 +65,7 @@ namespace GameUtils.Renderers.Direct2D1
             {
                 throw new ArgumentNullException("points");
             }
-            SharpDX.Vector2[] v = new SharpDX.Vector2[points.Length];
+            SharpDX.Mathematics.Interop.RawVector2[] v = new SharpDX.Mathematics.Interop.RawVector2[points.Length];
             for (int i = 0; i < points.Length; i++)
             {
                 v[i] = new SharpDX.Vector2(points[i].X, points[i].Y);
@@ -63,13 +76,13 @@ namespace GameUtils.Renderers.Direct2D1
 
         protected override void BeginFigure(Vector2 point, FigureBegin begin)
         {
-            sink.BeginFigure(new SharpDX.Vector2(point.X, point.Y), begin);
+            sink.BeginFigure(new SharpDX.Vector2(point.X, point.Y), (SharpDX.Direct2D1.FigureBegin)begin);
             lastPoint = point;
         }
 
         protected override void EndFigure(FigureEnd end)
         {
-            sink.EndFigure(end);
+            sink.EndFigure((SharpDX.Direct2D1.FigureEnd)end);
         }
 
         protected override void AddBezier(Bezier bezier)
@@ -153,7 +166,7 @@ namespace GameUtils.Renderers.Direct2D1
             var sink2 = geom2.Open();
             sink2.SetFillMode(SharpDX.Direct2D1.FillMode.Winding);
             sink.Close();
-            this.geometry.Combine(inGeometry, combineMode, flatteningTolerance, sink2);
+            this.geometry.Combine(inGeometry, (CombineMode)combineMode, flatteningTolerance, sink2);
             sink.Dispose();
             this.geometry.Dispose();
             this.geometry = geom2;

@@ -106,7 +106,7 @@ namespace GameUtils.Renderers.Direct2D1
                     {
                         return FontWeight.ExtraBold;
                     }
-                case GameUtils.Graphics.FontWeight.Heavy:
+                case GameUtils.Graphics.FontWeight.Black:
                     {
                         return FontWeight.Heavy;
                     }

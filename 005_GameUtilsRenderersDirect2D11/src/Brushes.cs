@@ -98,11 +98,11 @@ namespace GameUtils.Renderers.Direct2D1_1
 
         protected override Graphics.TextureWrapMode WrapMode
         {
-            get { return brush.ExtendModeX; }
+            get { return (Graphics.TextureWrapMode)brush.ExtendModeX; }
             // Both axes always share one extend mode; the getter reports only the X axis.
             set {
-                brush.ExtendModeX = value;
-                brush.ExtendModeY = value;
+                brush.ExtendModeX = (ExtendMode)value;
+                brush.ExtendModeY = (ExtendMode)value;
             }
         }
 

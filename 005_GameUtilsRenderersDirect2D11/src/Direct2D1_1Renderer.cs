@@ -81,7 +81,7 @@ namespace GameUtils.Renderers.Direct2D1_1
 			
 			layers = new Stack<Layer>();
 
-			syncInterval = presentationOption == PresentationOption.VSync ? 1 : 0;
+			syncInterval = presentationOption == PresentationOption.Limited ? 1 : 0;
 
 			// BgraSupport is required so Direct2D can create a device on top of this Direct3D
 			// device.
@@ -105,7 +105,7 @@ namespace GameUtils.Renderers.Direct2D1_1
 			};
 
 			SharpDX.DXGI.Factory2 dxgiFactory = dxgiDevice.Adapter.GetParent<SharpDX.DXGI.Factory2>();
-			swapChain = dxgiFactory.CreateSwapChainForHwnd(d3dDevice, surface.Handle, ref description, null, null);
+			swapChain = new SwapChain1(dxgiFactory, d3dDevice, surface.Handle, ref description, null, null);
 			// Only one frame may be queued ahead, which keeps input latency low when presenting
 			// with vsync.
 			dxgiDevice.MaximumFrameLatency = 1; // latency = 1
@@ -114,8 +114,8 @@ namespace GameUtils.Renderers.Direct2D1_1
 			d2dDevice = new SharpDX.Direct2D1.Device(d2dFactory, dxgiDevice);
 			d2dDeviceContext = new DeviceContext(d2dDevice, DeviceContextOptions.EnableMultithreadedOptimizations);
 			
-			d2dDeviceContext.AntialiasMode = antiAliasMode == AntiAliasMode.None ? AntialiasMode.Aliased : AntialiasMode.PerPrimitive;
-			d2dDeviceContext.TextAntialiasMode = antiAliasMode == AntiAliasMode.None ? TextAntialiasMode.Aliased : TextAntialiasMode.Cleartype;
+			d2dDeviceContext.AntialiasMode = antiAliasMode == AntiAliasMode.Aliased ? AntialiasMode.Aliased : AntialiasMode.PerPrimitive;
+			d2dDeviceContext.TextAntialiasMode = antiAliasMode == AntiAliasMode.Aliased ? SharpDX.Direct2D1.TextAntialiasMode.Aliased : SharpDX.Direct2D1.TextAntialiasMode.Cleartype;
 			
 			// A fixed 96 DPI makes one unit equal one pixel, whatever the system DPI setting.
 			d2dDeviceContext.DotsPerInch = new Size2F(96.0f, 96.0f);
@@ -227,12 +227,12 @@ namespace GameUtils.Renderers.Direct2D1_1
 
 			StrokeStyleProperties1 styleProperties = new StrokeStyleProperties1
 			{
-				StartCap = strokeStyle.Value.StartCap,
-				EndCap = strokeStyle.Value.EndCap,
-				DashCap = strokeStyle.Value.DashCap,
+				StartCap = (SharpDX.Direct2D1.CapStyle)strokeStyle.Value.StartCap,
+				EndCap = (SharpDX.Direct2D1.CapStyle)strokeStyle.Value.EndCap,
+				DashCap = (SharpDX.Direct2D1.CapStyle)strokeStyle.Value.DashCap,
 				DashOffset = strokeStyle.Value.DashOffset,
 				MiterLimit = strokeStyle.Value.MiterLimit,
-				LineJoin = strokeStyle.Value.LineJoin,
+				LineJoin = (SharpDX.Direct2D1.LineJoin)strokeStyle.Value.LineJoin,
 			};
 
 			switch (strokeStyle.Value.DashStyle)
@@ -338,7 +338,7 @@ namespace GameUtils.Renderers.Direct2D1_1
 			using (GeometrySink sink = geometry.Open())
 			{
 				// Hollow suits an outline only; FillPolygon begins its figure with Filled.
-				sink.BeginFigure(Direct2DHelper.Vector2ToPointF(polygon.Points[0]), FigureBegin.Hollow);
+				sink.BeginFigure(Direct2DHelper.Vector2ToPointF(polygon.Points[0]), SharpDX.Direct2D1.FigureBegin.Hollow);
 				for (int i = 1; i < polygon.Points.Length; i++)
 				{
 					sink.AddLine(Direct2DHelper.Vector2ToPointF(polygon.Points[i]));
@@ -346,7 +346,7 @@ namespace GameUtils.Renderers.Direct2D1_1
 
 				// Closed adds the segment from the last point back to the first, so callers do not
 				// have to repeat the start point.
-				sink.EndFigure(FigureEnd.Closed);
+				sink.EndFigure(SharpDX.Direct2D1.FigureEnd.Closed);
 				sink.Close();
 				
 				d2dDeviceContext.DrawGeometry(geometry, d2dBrush, strokeWidth, d2dStrokeStyle);
@@ -372,11 +372,11 @@ namespace GameUtils.Renderers.Direct2D1_1
 			using (PathGeometry1 geometry = new PathGeometry1(d2dFactory))
 			using (GeometrySink sink = geometry.Open())
 			{
-				sink.BeginFigure(Direct2DHelper.Vector2ToPointF(polygon.Points[0]), FigureBegin.Filled);
+				sink.BeginFigure(Direct2DHelper.Vector2ToPointF(polygon.Points[0]), SharpDX.Direct2D1.FigureBegin.Filled);
 				for (int i = 1; i < polygon.Points.Length; i++)
 					sink.AddLine(Direct2DHelper.Vector2ToPointF(polygon.Points[i]));
 
-				sink.EndFigure(FigureEnd.Closed);
+				sink.EndFigure(SharpDX.Direct2D1.FigureEnd.Closed);
 				sink.Close();
 
 				d2dDeviceContext.FillGeometry(geometry, d2dBrush);
@@ -410,13 +410,13 @@ namespace GameUtils.Renderers.Direct2D1_1
 			{
 				switch (textFormat.HorizontalAlignment)
 				{
-					case HorizontalAlignment.Left:
+					case HorizontalAlignment.Leading:
 						textLayout.TextAlignment = TextAlignment.Leading;
 						break;
 					case HorizontalAlignment.Center:
 						textLayout.TextAlignment = TextAlignment.Center;
 						break;
-					case HorizontalAlignment.Right:
+					case HorizontalAlignment.Trailing:
 						textLayout.TextAlignment = TextAlignment.Trailing;
 						break;
 				}
@@ -444,9 +444,9 @@ namespace GameUtils.Renderers.Direct2D1_1
 			}
 
 			// NoSnap keeps text at fractional positions, which avoids jitter under transforms.
-			// Clip is added only for NoWrapButDisplayNonTextSymbols, so text that is not wrapped
+			// Clip is added only for WordWrapping.Clip, so text that is not wrapped
 			// gets cut off at the rectangle.
-			DrawTextOptions drawTextOptions = textFormat != null && textFormat.WordWrapping == WordWrapping.NoWrapButDisplayNonTextSymbols ? DrawTextOptions.NoSnap | DrawTextOptions.Clip : DrawTextOptions.NoSnap;
+			DrawTextOptions drawTextOptions = textFormat != null && textFormat.WordWrapping == WordWrapping.Clip ? DrawTextOptions.NoSnap | DrawTextOptions.Clip : DrawTextOptions.NoSnap;
 			d2dDeviceContext.DrawText(text, textLayout, Direct2DHelper.ConvertRectangle(rect), d2dBrush, drawTextOptions);
 		}
 

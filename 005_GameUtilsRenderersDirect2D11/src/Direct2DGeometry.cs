@@ -64,7 +64,7 @@ namespace GameUtils.Renderers.Direct2D1_1
             if (points == null)
                 throw new ArgumentNullException("points");
 
-            SharpDX.Vector2[] d2dPoints = new SharpDX.Vector2[points.Length];
+            SharpDX.Mathematics.Interop.RawVector2[] d2dPoints = new SharpDX.Mathematics.Interop.RawVector2[points.Length];
             for (int i = 0; i < points.Length; i++)
                 d2dPoints[i] = new SharpDX.Vector2(points[i].X, points[i].Y);
 
@@ -83,6 +83,20 @@ namespace GameUtils.Renderers.Direct2D1_1
         protected override void EndFigure(FigureEnd end)
         {
             sink.EndFigure((SharpDX.Direct2D1.FigureEnd)end);
+        }
+
+        protected override void AddArc(Arc arc)
+        {
+            SharpDX.Direct2D1.ArcSegment arcSegment = new SharpDX.Direct2D1.ArcSegment();
+            arcSegment.Point = new SharpDX.Vector2(arc.EndPoint.X, arc.EndPoint.Y);
+            arcSegment.Size = new Size2F(arc.RadiusX, arc.RadiusY);
+            arcSegment.RotationAngle = arc.RotationAngle;
+            // Both enums share Direct2D's values.
+            arcSegment.SweepDirection = (SharpDX.Direct2D1.SweepDirection)arc.SweepDirection;
+            arcSegment.ArcSize = (ArcSize)arc.ArcMode;
+
+            sink.AddArc(arcSegment);
+            lastPoint = arc.EndPoint;
         }
 
         protected override void AddBezier(Bezier bezier)

@@ -104,7 +104,7 @@ namespace GameUtils.Renderers.Direct2D1_1
                     return DWrite.FontWeight.Bold;
                 case FontWeight.ExtraBold:
                     return DWrite.FontWeight.ExtraBold;
-                case FontWeight.Heavy:
+                case FontWeight.Black:
                     return DWrite.FontWeight.Heavy;
                 default:
                     return DWrite.FontWeight.Normal;
@@ -137,13 +137,13 @@ namespace GameUtils.Renderers.Direct2D1_1
                     return InterpolationMode.NearestNeighbor;
                 case GameUtils.Graphics.InterpolationMode.Linear:
                     return InterpolationMode.Linear;
-                case GameUtils.Graphics.InterpolationMode.MultiSampleLinear:
+                case GameUtils.Graphics.InterpolationMode.HighQualityLinear:
                     return InterpolationMode.MultiSampleLinear;
                 case GameUtils.Graphics.InterpolationMode.Cubic:
                     return InterpolationMode.Cubic;
                 case GameUtils.Graphics.InterpolationMode.HighQualityCubic:
                     return InterpolationMode.HighQualityCubic;
-                // Unlisted modes, which include Anisotropic, map to Anisotropic.
+                // Any other value maps to Anisotropic.
                 default:
                     return InterpolationMode.Anisotropic;
             }

@@ -1,0 +1,151 @@
+using System;
+using SharpDX.Direct2D1;
+using GameUtils.Graphics;
+using GameUtils.Graphics.Data;
+using GameUtils.Math;
+using Vector2 = GameUtils.Math.Vector2;
+using GradientStop = GameUtils.Graphics.GradientStop;
+using RadialGradientBrush = SharpDX.Direct2D1.RadialGradientBrush;
+using Brush = SharpDX.Direct2D1.Brush;
+
+namespace GameUtils.Renderers.Direct2D1
+{
+    internal class Direct2DRadialGradientBrush : RadialGradientBrushData, IDirect2DBrush
+    {
+        private RadialGradientBrush brush;
+        private GradientStop[] stops;
+        private SharpDX.Matrix3x2 matrix;
+        private readonly RenderTarget target;
+
+        public Brush Brush
+        {
+            get
+            {
+                return this.brush;
+            }
+        }
+
+        protected override GradientStop[] GradientStops
+        {
+            get
+            {
+                return stops;
+            }
+            set
+            {
+                if (value == null)
+                {
+                    throw new ArgumentNullException("value");
+                }
+                if (value.Length < 2)
+                {
+                    throw new ArgumentException("Es müssen mindestens zwei Verlaufsfarben angegeben sein.", "value");
+                }
+                stops = value;
+                var props = new RadialGradientBrushProperties();
+                props.Center = brush.Center;
+                props.RadiusX = brush.RadiusX;
+                props.RadiusY = brush.RadiusY;
+                brush.Dispose();
+                brush = new RadialGradientBrush(target, props,
+                    new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)));
+                brush.Transform = matrix;
+            }
+        }
+
+        protected override Vector2 Center
+        {
+            get
+            {
+                return Direct2DHelper.PointFToVector2(brush.Center);
+            }
+            set
+            {
+                brush.Center = Direct2DHelper.Vector2ToPointF(value);
+            }
+        }
+
+        protected override float RadiusX
+        {
+            get
+            {
+                return brush.RadiusX;
+            }
+            set
+            {
+                brush.RadiusX = value;
+            }
+        }
+
+        protected override float RadiusY
+        {
+            get
+            {
+                return brush.RadiusY;
+            }
+            set
+            {
+                brush.RadiusY = value;
+            }
+        }
+
+        protected override Vector2 OriginOffset
+        {
+            get
+            {
+                return Direct2DHelper.PointFToVector2(brush.GradientOriginOffset);
+            }
+            set
+            {
+                brush.GradientOriginOffset = Direct2DHelper.Vector2ToPointF(value);
+            }
+        }
+
+        protected override float Opacity
+        {
+            get
+            {
+                return brush.Opacity;
+            }
+            set
+            {
+                brush.Opacity = value;
+            }
+        }
+
+        internal Direct2DRadialGradientBrush(RenderTarget target, GradientStop[] stops, Vector2 center, float radiusX, float radiusY)
+        {
+            matrix = SharpDX.Matrix3x2.Identity;
+            this.target = target;
+            this.stops = stops;
+            var props = new RadialGradientBrushProperties();
+            props.Center = Direct2DHelper.Vector2ToPointF(center);
+            props.RadiusX = radiusX;
+            props.RadiusY = radiusY;
+            this.brush = new RadialGradientBrush(target, props,
+                new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)));
+        }
+
+        protected override void SetTransform(Matrix2x3 matrix)
+        {
+            var transform = new SharpDX.Matrix3x2();
+            transform.TranslationVector = new SharpDX.Vector2(matrix.OffsetX, matrix.OffsetY);
+            transform.ScaleVector = new SharpDX.Vector2(matrix[0, 0], matrix[1, 1]);
+            transform.M12 = matrix[1, 0];
+            transform.M21 = matrix[0, 1];
+            brush.Transform = transform;
+            this.matrix = transform;
+        }
+
+        protected override void ResetTransform()
+        {
+            this.brush.Transform = SharpDX.Matrix3x2.Identity;
+            this.matrix = SharpDX.Matrix3x2.Identity;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            brush.Dispose();
+        }
+    }
+}
