@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using GameUtils;
+using GameUtils.Audio;
+using GameUtils.Audio.CsCore;
 using GameUtils.Graphics;
 using GameUtils.Renderers.Direct2D1;
 using GameUtils.Renderers.Direct2D1_1;
@@ -10,7 +12,7 @@ using GameUtils.Renderers.Gdi;
 namespace GameUtils.Example
 {
     /// <summary>
-    /// Shows the engine intro in a window: Example.exe [gdi|direct2d1|direct2d1_1]
+    /// Shows the engine intro in a window and plays the WAV file, if given: Example.exe [gdi|direct2d1|direct2d1_1] [sound.wav]
     /// </summary>
     internal static class Program
     {
@@ -20,7 +22,22 @@ namespace GameUtils.Example
             var form = new Form { Text = "GameUtils", ClientSize = new Size(800, 600) };
             GameEngine.Initialize(form, PresentationOption.Limited, AntiAliasMode.AntiAlias);
             GameEngine.RegisterComponent(CreateRenderer(args.Length > 0 ? args[0] : "gdi"));
-            form.FormClosed += (sender, e) => GameEngine.Shutdown();
+
+            AudioHandle sound = null;
+            if (args.Length > 1)
+            {
+                var audio = new CSCoreEngine();
+                GameEngine.RegisterComponent(audio);
+                sound = audio.CreateHandle(args[1]);
+                sound.Play();
+            }
+
+            form.FormClosed += (sender, e) =>
+            {
+                if (sound != null)
+                    sound.Dispose();
+                GameEngine.Shutdown();
+            };
 
             Application.Run(form);
         }
