@@ -1,10 +1,14 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using GameUtils;
 using GameUtils.Audio;
 using GameUtils.Audio.CsCore;
 using GameUtils.Graphics;
+using GameUtils.Input;
+using GameUtils.Input.DefaultDevices;
+using GameUtils.Logging;
 using GameUtils.Renderers.Direct2D1;
 using GameUtils.Renderers.Direct2D1_1;
 using GameUtils.Renderers.Gdi;
@@ -12,7 +16,8 @@ using GameUtils.Renderers.Gdi;
 namespace GameUtils.Example
 {
     /// <summary>
-    /// Shows the engine intro in a window and plays the WAV file, if given: Example.exe [gdi|direct2d1|direct2d1_1] [sound.wav]
+    /// Shows the engine intro in a window, plays the WAV file, if given, and writes the keyboard and
+    /// mouse states to the console: Example.exe [gdi|direct2d1|direct2d1_1] [sound.wav]
     /// </summary>
     internal static class Program
     {
@@ -32,8 +37,25 @@ namespace GameUtils.Example
                 sound.Play();
             }
 
+            Trace.Listeners.Add(new ConsoleTraceListener());
+            var logger = new VisualStudioTrace();
+            var keyboard = new Keyboard();
+            var mouse = new Mouse();
+            keyboard.Initialize(form);
+            mouse.Initialize(form);
+            GameEngine.RegisterComponent(keyboard);
+            GameEngine.RegisterComponent(mouse);
+            keyboard.RegisterListener(new LogListener<KeyboardState>(logger, state => "Keys: " + string.Join(", ", state.PressedKeys)));
+            mouse.RegisterListener(new LogListener<MouseState>(logger, state => string.Format(
+                "Mouse: {0} moved {1},{2} at {3},{4} wheel {5}",
+                state.PressedButtons, state.RelativeX, state.RelativeY, state.AbsoluteX, state.AbsoluteY, state.Delta)));
+            keyboard.BeginCapture();
+            mouse.BeginCapture();
+
             form.FormClosed += (sender, e) =>
             {
+                keyboard.EndCapture();
+                mouse.EndCapture();
                 if (sound != null)
                     sound.Dispose();
                 GameEngine.Shutdown();
@@ -54,6 +76,23 @@ namespace GameUtils.Example
                     return new Direct2D1_1Renderer();
                 default:
                     throw new ArgumentException("Unknown renderer: " + name);
+            }
+        }
+
+        private sealed class LogListener<TState> : IInputListener<TState>
+        {
+            private readonly Logger logger;
+            private readonly Func<TState, string> format;
+
+            public LogListener(Logger logger, Func<TState, string> format)
+            {
+                this.logger = logger;
+                this.format = format;
+            }
+
+            public void OnInputReceived(TState state)
+            {
+                logger.Log(format(state), LogMessageKind.Information, LogMessagePriority.Low);
             }
         }
     }

@@ -115,13 +115,13 @@ namespace GameUtils.Input.DefaultDevices
 					var mouseState = mouse.GetCurrentState();
 
 					MouseButtons pressedButtons = MouseButtons.None;
-					// DirectInput numbers the right button 1 and the middle button 2, hence the
-					// swapped indices when mapping to MouseButtons.
+					// DirectInput numbers the left button 0, the right button 1 and the middle
+					// button 2.
 					if (mouseState.Buttons[0])
 						pressedButtons |= MouseButtons.Left;
-					if (mouseState.Buttons[2])
-						pressedButtons |= MouseButtons.Right;
 					if (mouseState.Buttons[1])
+						pressedButtons |= MouseButtons.Right;
+					if (mouseState.Buttons[2])
 						pressedButtons |= MouseButtons.Middle;
 
 					// Cursor.Position is in screen coordinates; it is mapped into the surface's
