@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using GameUtils.Collections;
@@ -24,46 +25,37 @@ namespace GameUtils.Tests
             }
         }
 
-        private sealed class ListLogger : Logger
-        {
-            public readonly List<string> Lines = new List<string>();
-
-            public ListLogger(LogMessagePriority priority) : base(priority) { }
-
-            public override void SendToOutput(string message)
-            {
-                Lines.Add(message);
-            }
-        }
-
         [Fact]
-        public void LoggerDropsMessagesBelowItsPriority()
-        {
-            var logger = new ListLogger(LogMessagePriority.Medium);
-            logger.Log("low", LogMessageKind.Information, LogMessagePriority.Low);
-            logger.Log("medium", LogMessageKind.Warning, LogMessagePriority.Medium);
-            logger.Log("high", LogMessageKind.Error, LogMessagePriority.High);
-
-            Assert.Equal(2, logger.Lines.Count);
-            Assert.EndsWith("Warning: medium", logger.Lines[0]);
-            Assert.EndsWith("Error: high", logger.Lines[1]);
-        }
-
-        [Fact]
-        public void LogFileWritesLinesAndSeparatesAppendedSessions()
+        public void LogFileKeepsMessagesFromItsPriorityAndSeparatesAppendedSessions()
         {
             string path = Path.GetTempFileName();
-            using (var log = new LogFile(path))
-                log.Log("first", LogMessageKind.Information, LogMessagePriority.High);
+            using (var log = new LogFile(path, false, LogMessagePriority.Medium))
+            {
+                log.Log("low", LogMessageKind.Information, LogMessagePriority.Low);
+                log.Log("first", LogMessageKind.Warning, LogMessagePriority.Medium);
+            }
             using (var log = new LogFile(path, true))
-                log.Log("second", LogMessageKind.Information, LogMessagePriority.High);
+                log.Log("second", LogMessageKind.Error, LogMessagePriority.High);
 
             string[] lines = File.ReadAllLines(path);
             File.Delete(path);
             Assert.Equal(6, lines.Length);
-            Assert.EndsWith("first", lines[0]);
+            Assert.EndsWith("Warning: first", lines[0]);
             Assert.True(lines.Skip(1).Take(4).All(line => line.Length == 0));
-            Assert.EndsWith("second", lines[5]);
+            Assert.EndsWith("Error: second", lines[5]);
+        }
+
+        [Fact]
+        public void VisualStudioTraceWritesToTheTraceListeners()
+        {
+            var writer = new StringWriter();
+            var listener = new TextWriterTraceListener(writer);
+            Trace.Listeners.Add(listener);
+            new VisualStudioTrace().Log("traced", LogMessageKind.Information, LogMessagePriority.Engine);
+            Trace.Listeners.Remove(listener);
+            listener.Flush();
+
+            Assert.EndsWith("Information: traced" + Environment.NewLine, writer.ToString());
         }
 
         [Fact]

@@ -56,6 +56,7 @@ namespace GameUtils.Tests
         {
             using (var session = new EngineSession())
             {
+                Assert.Throws<InvalidOperationException>(() => GameEngine.Initialize(session.Form, PresentationOption.Immediately, AntiAliasMode.Aliased));
                 EngineSession.WaitUntil(() => session.Renderer.Calls.Count(call => call == "EndRender") > 2);
                 string[] calls = session.Renderer.Calls;
                 int frame = Array.LastIndexOf(calls, "EndRender", Array.LastIndexOf(calls, "EndRender") - 1) + 1;
@@ -178,10 +179,17 @@ namespace GameUtils.Tests
                     EngineSession.WaitUntil(() => IsColor(session, Color.Lime));
                     brush.Color = new Color4(1, 1, 0, 0);
                     EngineSession.WaitUntil(() => IsColor(session, Color.Red));
+
+                    // Another renderer gets the brush made again on its own factory.
+                    session.RendererHandle.Dispose();
+                    Assert.False(brush.IsCreated);
+                    using (GameEngine.RegisterComponent(new RecordingRenderer()))
+                        EngineSession.WaitUntil(() => brush.IsCreated);
                 }
 
                 Assert.False(drawnUncreated);
                 brush.Dispose();
+                Assert.False(brush.IsCreated);
             }
         }
 

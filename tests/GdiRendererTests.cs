@@ -9,6 +9,7 @@ using Color = System.Drawing.Color;
 using Font = GameUtils.Graphics.Font;
 using FontStyle = GameUtils.Graphics.FontStyle;
 using Rectangle = GameUtils.Math.Rectangle;
+using TextureBrush = GameUtils.Graphics.TextureBrush;
 
 namespace GameUtils.Tests
 {
@@ -37,6 +38,7 @@ namespace GameUtils.Tests
             using (var linear = new LinearGradientBrush(new[] { new GradientStop(Red, 0), new GradientStop(Blue, 1) }, new Vector2(110, 0), new Vector2(150, 0)))
             using (var radial = new RadialGradientBrush(new[] { new GradientStop(Red, 0), new GradientStop(Blue, 1) }, new Vector2(190, 30), 20, 20))
             using (var texture = new Texture(png))
+            using (var textured = new TextureBrush(texture))
             using (var font = new Font("DejaVu Sans", 16, FontStyle.Normal, FontWeight.Bold))
             {
                 Vector2 measured = Vector2.Zero;
@@ -48,6 +50,7 @@ namespace GameUtils.Tests
                     renderer.FillRectangle(new Rectangle(110, 10, 40, 40), linear);
                     renderer.FillEllipse(new Ellipse(new Vector2(190, 30), 20, 20), radial);
                     renderer.DrawTexture(texture, new Rectangle(10, 60, 40, 40), null);
+                    renderer.FillRectangle(new Rectangle(205, 60, 30, 40), textured);
                     renderer.DrawText("Hi", font, white, new Rectangle(60, 60, 40, 40));
                     measured = renderer.MeasureText("Hi", font);
 
@@ -83,6 +86,7 @@ namespace GameUtils.Tests
                         Assert.True(capture.GetPixel(190, 12).R > 150);
 
                         Assert.Equal(Color.Yellow.ToArgb(), capture.GetPixel(30, 80).ToArgb());
+                        Assert.Equal(Color.Yellow.ToArgb(), capture.GetPixel(220, 80).ToArgb());
 
                         int lit = 0;
                         for (int x = 60; x < 100; x++)
