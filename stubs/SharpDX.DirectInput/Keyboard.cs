@@ -42,7 +42,14 @@ namespace SharpDX.DirectInput
             {
                 Key key;
                 if (TryGetKey(e.KeyCode, out key))
-                    Change(() => !pressed.Contains(key) && Add(key));
+                    Change(() =>
+                    {
+                        if (pressed.Contains(key))
+                            return false;
+
+                        pressed.Add(key);
+                        return true;
+                    });
             };
             control.KeyUp += (sender, e) =>
             {
@@ -56,12 +63,6 @@ namespace SharpDX.DirectInput
         {
             lock (Locker)
                 return new KeyboardState(new List<Key>(pressed));
-        }
-
-        private bool Add(Key key)
-        {
-            pressed.Add(key);
-            return true;
         }
 
         private static bool TryGetKey(Keys keyCode, out Key key)
