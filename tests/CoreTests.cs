@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using GameUtils.Collections;
 using GameUtils.Logging;
 using GameUtils.Math;
@@ -43,6 +44,12 @@ namespace GameUtils.Tests
             Assert.EndsWith("Warning: first", lines[0]);
             Assert.True(lines.Skip(1).Take(4).All(line => line.Length == 0));
             Assert.EndsWith("Error: second", lines[5]);
+
+            // A file that cannot be opened leaves a LogFile without a writer for its finalizer.
+            // The test host swallows a finalizer's exception, so Dispose is called here on a
+            // LogFile in the state its failed constructor leaves.
+            Assert.Throws<DirectoryNotFoundException>(() => new LogFile(Path.Combine(path, "x.log")));
+            ((LogFile)FormatterServices.GetUninitializedObject(typeof(LogFile))).Dispose();
         }
 
         [Fact]

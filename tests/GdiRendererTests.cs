@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using GameUtils.Graphics;
 using GameUtils.Math;
 using Xunit;
@@ -53,6 +54,8 @@ namespace GameUtils.Tests
                     renderer.FillRectangle(new Rectangle(205, 60, 30, 40), textured);
                     renderer.DrawText("Hi", font, white, new Rectangle(60, 60, 40, 40));
                     measured = renderer.MeasureText("Hi", font);
+                    renderer.DrawText("Hi", font, white, new Vector2(150, 98));
+                    renderer.DrawLine(new Vector2(10, 110), new Vector2(100, 110), white, 3, new StrokeStyle(DashStyle.Dash));
 
                     renderer.PushClip(new Rectangle(110, 60, 20, 40));
                     renderer.FillRectangle(new Rectangle(110, 60, 40, 40), red);
@@ -93,6 +96,15 @@ namespace GameUtils.Tests
                             for (int y = 60; y < 100; y++)
                                 lit += capture.GetPixel(x, y).G > 128 ? 1 : 0;
                         Assert.InRange(lit, 20, 800);
+                        lit = 0;
+                        for (int x = 150; x < 190; x++)
+                            for (int y = 100; y < 120; y++)
+                                lit += capture.GetPixel(x, y).G > 128 ? 1 : 0;
+                        Assert.InRange(lit, 20, 800);
+
+                        // A dashed line alternates dashes and gaps.
+                        int dashed = Enumerable.Range(12, 86).Count(x => capture.GetPixel(x, 110).G > 128);
+                        Assert.InRange(dashed, 40, 80);
                         Assert.True(measured.X > 10 && measured.Y > 10);
 
                         Assert.Equal(Color.Red.ToArgb(), capture.GetPixel(115, 80).ToArgb());

@@ -285,7 +285,8 @@ namespace GameUtils.Renderers.Gdi
                 pen.EndCap = GdiHelper.GetLineCap(strokeStyle.Value.EndCap);
                 pen.DashCap = GdiHelper.GetDashCap(strokeStyle.Value.DashCap);
                 pen.DashOffset = strokeStyle.Value.DashOffset;
-                pen.DashPattern = strokeStyle.Value.DashPattern;
+                if (strokeStyle.Value.DashStyle == GameUtils.Graphics.DashStyle.Custom)
+                    pen.DashPattern = strokeStyle.Value.DashPattern;
                 pen.LineJoin = (System.Drawing.Drawing2D.LineJoin)strokeStyle.Value.LineJoin;
                 pen.MiterLimit = strokeStyle.Value.MiterLimit;
                 pen.DashStyle = GdiHelper.GetDashStyle(strokeStyle.Value.DashStyle);
@@ -469,9 +470,8 @@ namespace GameUtils.Renderers.Gdi
 
         public override void DrawText<T>(string text, GameUtils.Graphics.Font font, Brush<T> brush, Vector2 pt)
         {
-            // The largest float width and height leave the text effectively unbounded from the
-            // given point.
-            DrawTextInner(text, font, brush, new Rectangle(pt.X, pt.Y, Single.MaxValue, Single.MaxValue), null);
+            // A zero width and height leave the text unbounded from the given point.
+            DrawTextInner(text, font, brush, new Rectangle(pt.X, pt.Y, 0, 0), null);
         }
 
         private void DrawTextureInner(Texture texture, Rectangle destRect, Rectangle? sourceRect, float opacity, InterpolationMode interpolationMode)

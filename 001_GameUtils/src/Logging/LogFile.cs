@@ -73,7 +73,7 @@ namespace GameUtils.Logging
         /// </summary>
         public void Close()
         {
-            this.writer.Close();
+            this.writer?.Close();
         }
 
         public void Dispose()
