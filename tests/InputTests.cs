@@ -33,6 +33,28 @@ namespace GameUtils.Tests
         }
 
         /// <summary>
+        /// Signals on its first state and holds the capture thread for a while.
+        /// </summary>
+        private sealed class SlowListener<T> : IInputListener<T>
+        {
+            private readonly System.Threading.ManualResetEventSlim delivering;
+
+            public SlowListener(System.Threading.ManualResetEventSlim delivering)
+            {
+                this.delivering = delivering;
+            }
+
+            public void OnInputReceived(T state)
+            {
+                if (!delivering.IsSet)
+                {
+                    delivering.Set();
+                    System.Threading.Thread.Sleep(200);
+                }
+            }
+        }
+
+        /// <summary>
         /// Forwards how many keys are pressed.
         /// </summary>
         private sealed class KeyCountFilter : InputFilter<KeyboardState, int>
@@ -108,6 +130,7 @@ namespace GameUtils.Tests
                 Assert.Equal(new[] { 1, 2, 1, 0 }, counts.States);
 
                 handle.Dispose();
+                handle.Dispose();
                 XDoTool(form, 20, 20, "key c");
                 EngineSession.WaitUntil(() => counts.States.Length > 4);
                 Pump();
@@ -123,9 +146,13 @@ namespace GameUtils.Tests
             using (var mouse = new Mouse())
             {
                 var listener = new Listener<MouseState>();
+                var delivering = new System.Threading.ManualResetEventSlim();
                 mouse.Initialize(form);
-                mouse.RegisterListener(listener);
+                mouse.RegisterListener(new SlowListener<MouseState>(delivering));
                 mouse.BeginCapture();
+                // Registering while the capture thread delivers the first state must not break its loop.
+                delivering.Wait();
+                mouse.RegisterListener(listener);
 
                 XDoTool(form, 50, 50, "");
                 Pump();

@@ -33,10 +33,12 @@ namespace GameUtils.Input
 		/// </summary>
 		public void Dispose()
 		{
-			// Removal runs only on the first call, because node is cleared after it and
-			// LinkedList.Remove throws on null; it also throws if the node was already removed
-			// from the list another way.
-			list.Remove(node);
+			// Removal runs only on the first call, because node is cleared after it; it is locked
+			// against the capture thread, which enumerates the list under the same lock.
+			if (node == null)
+				return;
+			lock (list)
+				list.Remove(node);
 			node = null;
 		}
 	}

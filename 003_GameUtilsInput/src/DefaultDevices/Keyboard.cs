@@ -58,8 +58,8 @@ namespace GameUtils.Input.DefaultDevices
 		/// <inheritdoc/>
 		public override ListenerHandle<KeyboardState> RegisterListener(IInputListener<KeyboardState> listener)
 		{
-			var node = listeners.AddLast(listener);
-			return new ListenerHandle<KeyboardState>(listeners, node);
+			lock (listeners)
+				return new ListenerHandle<KeyboardState>(listeners, listeners.AddLast(listener));
 		}
 		/// <inheritdoc/>
 		public override void Initialize(Control surface)
@@ -96,10 +96,11 @@ namespace GameUtils.Input.DefaultDevices
 						SharpDX.DirectInput.KeyboardState inputState = keyboard.GetCurrentState();
 						var pressedKeys = inputState.PressedKeys;
 						var state = new KeyboardState(pressedKeys.Select((key, index) => (Key)key).ToArray());
-						// Listeners run on the capture thread and the list is not locked, so
-						// registering or detaching during capture races with this loop.
-						foreach (var listener in listeners)
-							listener.OnInputReceived(state);
+						// Listeners run on the capture thread; the list is locked, so registering
+						// or detaching during capture waits for this loop.
+						lock (listeners)
+							foreach (var listener in listeners)
+								listener.OnInputReceived(state);
 					}
 				}
 			}));

@@ -69,8 +69,8 @@ namespace GameUtils.Input.DefaultDevices
 		/// <inheritdoc/>
 		public override ListenerHandle<MouseState> RegisterListener(IInputListener<MouseState> listener)
 		{
-			var node = listeners.AddLast(listener);
-			return new ListenerHandle<MouseState>(listeners, node);
+			lock (listeners)
+				return new ListenerHandle<MouseState>(listeners, listeners.AddLast(listener));
 		}
 		/// <inheritdoc/>
 		public override void Initialize(Control surface)
@@ -134,10 +134,11 @@ namespace GameUtils.Input.DefaultDevices
 						mouseState.X, mouseState.Y,
 						absPos.X, absPos.Y,
 						mouseState.Z);
-					// Called on the capture thread with no lock on the list; changes made during
-					// capture race with this loop.
-					foreach (var listener in listeners)
-						listener.OnInputReceived(state);
+					// Called on the capture thread with the list locked; changes made during
+					// capture wait for this loop.
+					lock (listeners)
+						foreach (var listener in listeners)
+							listener.OnInputReceived(state);
 
 					eventHandle.WaitOne();
 				} while (capture);
