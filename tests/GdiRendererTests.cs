@@ -43,6 +43,8 @@ namespace GameUtils.Tests
             using (var font = new Font("DejaVu Sans", 16, FontStyle.Normal, FontWeight.Bold))
             {
                 Vector2 measured = Vector2.Zero;
+                // The default wrap mode (None) draws the texture once, where the brush is moved to.
+                textured.SetTransform(Matrix2x3.Translation(205, 60));
                 var context = new TestContext(0, (state, renderer) =>
                 {
                     renderer.FillRectangle(renderer.SurfaceBounds, black);
@@ -84,12 +86,13 @@ namespace GameUtils.Tests
                         Assert.True(capture.GetPixel(112, 30).R > 200 && capture.GetPixel(112, 30).B < 60);
                         Assert.True(capture.GetPixel(148, 30).B > 200 && capture.GetPixel(148, 30).R < 60);
 
-                        // GDI+ path gradients run from the edge (position 0) to the centre (1).
-                        Assert.True(capture.GetPixel(190, 30).B > 200);
-                        Assert.True(capture.GetPixel(190, 12).R > 150);
+                        // The radial gradient runs from red at the centre (position 0) to blue at the edge (1).
+                        Assert.True(capture.GetPixel(190, 30).R > 200);
+                        Assert.True(capture.GetPixel(190, 12).B > 150);
 
                         Assert.Equal(Color.Yellow.ToArgb(), capture.GetPixel(30, 80).ToArgb());
-                        Assert.Equal(Color.Yellow.ToArgb(), capture.GetPixel(220, 80).ToArgb());
+                        Assert.Equal(Color.Yellow.ToArgb(), capture.GetPixel(206, 61).ToArgb());
+                        Assert.Equal(Color.Black.ToArgb(), capture.GetPixel(220, 80).ToArgb());
 
                         int lit = 0;
                         for (int x = 60; x < 100; x++)
@@ -110,6 +113,13 @@ namespace GameUtils.Tests
                         Assert.Equal(Color.Red.ToArgb(), capture.GetPixel(115, 80).ToArgb());
                         Assert.Equal(Color.Black.ToArgb(), capture.GetPixel(145, 80).ToArgb());
                     }
+
+                    // A window shrunk to nothing, as when minimized, keeps the frames coming.
+                    session.Form.ClientSize = Size.Empty;
+                    var watch = System.Diagnostics.Stopwatch.StartNew();
+                    EngineSession.WaitUntil(() => watch.ElapsedMilliseconds > 300);
+                    int frames = session.Renderer.Calls.Count(call => call == "EndRender");
+                    EngineSession.WaitUntil(() => session.Renderer.Calls.Count(call => call == "EndRender") > frames + 5);
                 }
             }
 

@@ -167,9 +167,10 @@ namespace GameUtils.Renderers.Gdi
             {
                 Color4 color = stops[x].Color;
                 color.A *= opacity;
-                blend.Colors[x] = GdiHelper.ConvertColor(color);
-                // For a path gradient, position 0 is the outer edge and 1 is the centre point.
-                blend.Positions[x] = stops[x].Position;
+                // For a path gradient, position 0 is the outer edge and 1 is the centre point, so
+                // the stops, which start at the centre, are written in reverse from the end.
+                blend.Colors[stops.Length - 1 - x] = GdiHelper.ConvertColor(color);
+                blend.Positions[stops.Length - 1 - x] = 1 - stops[x].Position;
             }
 
             br.InterpolationColors = blend;

@@ -112,9 +112,13 @@ namespace GameUtils.Renderers.Gdi
             get { return new Version(5, 1); }
         }
 
+        /// <summary>
+        /// The back buffer's size, which follows the client area but keeps its last size while the
+        /// window is minimized.
+        /// </summary>
         public override Rectangle SurfaceBounds
         {
-            get { return new Rectangle(0, 0, surface.ClientSize.Width, surface.ClientSize.Height); }
+            get { return new Rectangle(0, 0, bmp.Width, bmp.Height); }
         }
 
         #endregion
@@ -128,6 +132,8 @@ namespace GameUtils.Renderers.Gdi
         /// </summary>
         private void CreateDevice()
         {
+            if (device != null)
+                device.Dispose();
             if (bmp != null)
                 bmp.Dispose();
 
@@ -161,8 +167,9 @@ namespace GameUtils.Renderers.Gdi
         protected override void Initialize(Control surface, PresentationOption presentationOption, AntiAliasMode antiAliasMode)
         {
             this.surface = surface;
-            // Only raises a flag; the buffer is rebuilt in EndRender, between frames.
-            this.surface.Resize += (sender, e) => { resized = true; };
+            // Only raises a flag; the buffer is rebuilt in EndRender, between frames. A zero-sized
+            // client area, as when the window is minimized, keeps the old buffer.
+            this.surface.Resize += (sender, e) => { if (surface.ClientSize.Width > 0 && surface.ClientSize.Height > 0) resized = true; };
             layers = new Stack<GraphicsPath>();
 
             initialized = true;
@@ -226,11 +233,13 @@ namespace GameUtils.Renderers.Gdi
                 // frame or GDI handles leak.
                 IntPtr hBmp = bmp.GetHbitmap();
 
-                SelectObject(hMemDC, hBmp);
+                IntPtr hOldBmp = SelectObject(hMemDC, hBmp);
                 BitBlt(hDC, 0, 0, bmp.Width, bmp.Height, hMemDC, 0, 0, TernaryRasterOperations.Srccopy);
 
                 // Cleanup runs in reverse order of creation, and the HDC is released before the
-                // Graphics is disposed. An exception before this point leaks these handles.
+                // Graphics is disposed; the bitmap is selected out first, as a selected one cannot
+                // be deleted. An exception before this point leaks these handles.
+                SelectObject(hMemDC, hOldBmp);
                 DeleteObject(hBmp);
                 DeleteDC(hMemDC);
                 g.ReleaseHdc(hDC);

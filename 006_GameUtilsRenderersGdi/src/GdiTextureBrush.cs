@@ -17,6 +17,7 @@ namespace GameUtils.Renderers.Gdi {
         private Texture texture;
         private Bitmap bmp;
         private float opacity;
+        private System.Drawing.Drawing2D.WrapMode wrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
         private System.Drawing.Drawing2D.Matrix matrix;
 
         public Brush Brush {
@@ -64,15 +65,16 @@ namespace GameUtils.Renderers.Gdi {
             set {
                 switch (value) {
                     case TextureWrapMode.None:
-                        this.brush.WrapMode = System.Drawing.Drawing2D.WrapMode.Clamp;
+                        this.wrapMode = System.Drawing.Drawing2D.WrapMode.Clamp;
                         break;
                     case TextureWrapMode.Tile:
-                        this.brush.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
+                        this.wrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
                         break;
                     default:
-                        this.brush.WrapMode = System.Drawing.Drawing2D.WrapMode.TileFlipXY;
+                        this.wrapMode = System.Drawing.Drawing2D.WrapMode.TileFlipXY;
                         break;
                 }
+                this.brush.WrapMode = this.wrapMode;
             }
         }
 
@@ -107,7 +109,8 @@ namespace GameUtils.Renderers.Gdi {
                     new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height),
                     0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, imgAttrs);
             }
-            TextureBrush brush = new TextureBrush(this.bmp);
+            imgAttrs.Dispose();
+            TextureBrush brush = new TextureBrush(this.bmp, this.wrapMode);
             // A rebuilt brush would lose its placement, so the stored transform is reapplied.
             if (this.matrix != null) {
                 brush.Transform = this.matrix;
