@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using GameUtils.Collections;
 using GameUtils.Logging;
@@ -45,11 +46,16 @@ namespace GameUtils.Tests
             Assert.True(lines.Skip(1).Take(4).All(line => line.Length == 0));
             Assert.EndsWith("Error: second", lines[5]);
 
-            // A file that cannot be opened leaves a LogFile without a writer for its finalizer.
-            // The test host swallows a finalizer's exception, so Dispose is called here on a
-            // LogFile in the state its failed constructor leaves.
+            // A file that cannot be opened is refused, and a LogFile in the state its failed
+            // constructor leaves, without a writer, closes without one.
             Assert.Throws<DirectoryNotFoundException>(() => new LogFile(Path.Combine(path, "x.log")));
             ((LogFile)FormatterServices.GetUninitializedObject(typeof(LogFile))).Dispose();
+
+            // The finalizer leaves the writer alone: it and its file stream may be finalized first.
+            var dropped = new LogFile(path);
+            ((StreamWriter)typeof(LogFile).GetField("writer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dropped)).BaseStream.Dispose();
+            typeof(LogFile).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dropped, null);
+            File.Delete(path);
         }
 
         [Fact]

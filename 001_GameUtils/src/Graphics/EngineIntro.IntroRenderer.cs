@@ -128,10 +128,14 @@ namespace GameUtils.Graphics
             {
                 if (!this.disposed)
                 {
-                    this.font.Dispose();
-                    this.format.Dispose();
-                    this.gear.Dispose();
-                    this.gearhole.Dispose();
+                    // The resources are managed objects, left alone by the finalizer.
+                    if (disposing)
+                    {
+                        this.font.Dispose();
+                        this.format.Dispose();
+                        this.gear.Dispose();
+                        this.gearhole.Dispose();
+                    }
 
                     this.disposed = true;
                 }

@@ -95,13 +95,16 @@ namespace GameUtils.Graphics
             if (!this.disposed)
             {
                 // Every buffer handed out by CreateBuffer is owned by this context and is disposed
-                // with it.
-                foreach (var item in updateables)
+                // with it, but not from the finalizer, where they may already be finalized.
+                if (disposing)
                 {
-                    item.Dispose();
-                }
+                    foreach (var item in updateables)
+                    {
+                        item.Dispose();
+                    }
 
-                this.renderer.Dispose();
+                    this.renderer.Dispose();
+                }
 
                 this.disposed = true;
             }

@@ -78,20 +78,27 @@ namespace GameUtils.Logging
 
         public void Dispose()
         {
-            // Repeated calls do nothing after the first.
-            if (!this.disposed)
-            {
-                this.Close();
-                GC.SuppressFinalize(this);
-                this.disposed = true;
-            }
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
         }
 
         private bool disposed = false;
 
+        private void Dispose(bool disposing)
+        {
+            // Repeated calls do nothing after the first. The finalizer leaves the writer open, as
+            // it and its file stream may already be finalized.
+            if (!this.disposed)
+            {
+                if (disposing)
+                    this.Close();
+                this.disposed = true;
+            }
+        }
+
         ~LogFile()
         {
-            this.Dispose();
+            this.Dispose(false);
         }
     }
 }
