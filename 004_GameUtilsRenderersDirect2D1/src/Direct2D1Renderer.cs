@@ -100,8 +100,8 @@ namespace GameUtils.Renderers.Direct2D1
             {
                 Hwnd = surface.Handle,
                 PixelSize = new SharpDX.Size2(surface.ClientSize.Width, surface.ClientSize.Height),
-                PresentOptions = presentationOption == PresentationOption.Limited ? SharpDX.Direct2D1.PresentOptions.Immediately :
-                    SharpDX.Direct2D1.PresentOptions.RetainContents
+                PresentOptions = presentationOption == PresentationOption.Limited ? SharpDX.Direct2D1.PresentOptions.RetainContents :
+                    SharpDX.Direct2D1.PresentOptions.Immediately
             };
             target = new D2DWindowRenderTarget(d2dFactory, new SharpDX.Direct2D1.RenderTargetProperties(), hwndProps)
             {
@@ -598,6 +598,8 @@ namespace GameUtils.Renderers.Direct2D1
             layers.Push(layer);
             var layerParameters = new D2DLayerParameters
                                  {
+                                     ContentBounds = SharpDX.RectangleF.Infinite,
+                                     MaskTransform = SharpDX.Matrix3x2.Identity,
                                      GeometricMask = d2dGeometry.Geometry,
                                      MaskAntialiasMode = D2DAntialiasMode.PerPrimitive,
                                      LayerOptions = D2DLayerOptions.None,

@@ -217,12 +217,14 @@ namespace GameUtils.Renderers.Direct2D1
             transform.M21 = matrix[0, 1];
             var trans = new TransformedGeometry(factory, this.geometry, transform);
             var geom2 = new PathGeometry(factory);
-            (geom2.Open()).Close();
+            using (var sink3 = geom2.Open())
+                sink3.Close();
 
             var g3 = new PathGeometry(factory);
             var sink2 = g3.Open();
             sink2.SetFillMode(SharpDX.Direct2D1.FillMode.Winding);
             trans.Combine(geom2, CombineMode.Union, flatteningTolerance, sink2);
+            trans.Dispose();
             geom2.Dispose();
             this.sink.Dispose();
             this.geometry.Dispose();

@@ -45,10 +45,12 @@ namespace GameUtils.Renderers.Direct2D1
                 var props = new LinearGradientBrushProperties();
                 props.StartPoint = brush.StartPoint;
                 props.EndPoint = brush.EndPoint;
+                var opacity = brush.Opacity;
                 brush.Dispose();
-                brush = new LinearGradientBrush(target, props, 
-                    new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)));
+                using (var collection = new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)))
+                    brush = new LinearGradientBrush(target, props, collection);
                 brush.Transform = matrix;
+                brush.Opacity = opacity;
             }
         }
 
@@ -97,8 +99,8 @@ namespace GameUtils.Renderers.Direct2D1
             var props = new LinearGradientBrushProperties();
             props.StartPoint = Direct2DHelper.Vector2ToPointF(start);
             props.EndPoint = Direct2DHelper.Vector2ToPointF(end);
-            this.brush = new LinearGradientBrush(target, props,
-                new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)));
+            using (var collection = new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)))
+                this.brush = new LinearGradientBrush(target, props, collection);
         }
 
         protected override void SetTransform(Matrix2x3 matrix)

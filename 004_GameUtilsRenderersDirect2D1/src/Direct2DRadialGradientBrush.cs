@@ -46,10 +46,13 @@ namespace GameUtils.Renderers.Direct2D1
                 props.Center = brush.Center;
                 props.RadiusX = brush.RadiusX;
                 props.RadiusY = brush.RadiusY;
+                props.GradientOriginOffset = brush.GradientOriginOffset;
+                var opacity = brush.Opacity;
                 brush.Dispose();
-                brush = new RadialGradientBrush(target, props,
-                    new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)));
+                using (var collection = new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)))
+                    brush = new RadialGradientBrush(target, props, collection);
                 brush.Transform = matrix;
+                brush.Opacity = opacity;
             }
         }
 
@@ -122,8 +125,8 @@ namespace GameUtils.Renderers.Direct2D1
             props.Center = Direct2DHelper.Vector2ToPointF(center);
             props.RadiusX = radiusX;
             props.RadiusY = radiusY;
-            this.brush = new RadialGradientBrush(target, props,
-                new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)));
+            using (var collection = new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)))
+                this.brush = new RadialGradientBrush(target, props, collection);
         }
 
         protected override void SetTransform(Matrix2x3 matrix)
