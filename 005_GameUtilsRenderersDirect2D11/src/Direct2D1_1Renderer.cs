@@ -106,6 +106,7 @@ namespace GameUtils.Renderers.Direct2D1_1
 
 			SharpDX.DXGI.Factory2 dxgiFactory = dxgiDevice.Adapter.GetParent<SharpDX.DXGI.Factory2>();
 			swapChain = new SwapChain1(dxgiFactory, d3dDevice, surface.Handle, ref description, null, null);
+			dxgiFactory.Dispose();
 			// Only one frame may be queued ahead, which keeps input latency low when presenting
 			// with vsync.
 			dxgiDevice.MaximumFrameLatency = 1; // latency = 1
@@ -571,6 +572,8 @@ namespace GameUtils.Renderers.Direct2D1_1
 
 			LayerParameters layerParameters = new LayerParameters
 			{
+				ContentBounds = SharpDX.RectangleF.Infinite,
+				MaskTransform = SharpDX.Matrix3x2.Identity,
 				GeometricMask = d2dGeometry.Geometry,
 				MaskAntialiasMode = AntialiasMode.PerPrimitive,
 				LayerOptions = LayerOptions.None,
@@ -679,8 +682,17 @@ namespace GameUtils.Renderers.Direct2D1_1
 			if (d2dDeviceContext != null)
 				d2dDeviceContext.Dispose();
 			
+			if (d2dDevice != null)
+				d2dDevice.Dispose();
+			
 			if (d2dFactory != null)
 				d2dFactory.Dispose();
+			
+			if (swapChain != null)
+				swapChain.Dispose();
+			
+			if (dxgiDevice != null)
+				dxgiDevice.Dispose();
 			
 			if (d3dDevice != null)
 				d3dDevice.Dispose();

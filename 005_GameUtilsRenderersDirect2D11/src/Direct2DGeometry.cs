@@ -277,7 +277,8 @@ namespace GameUtils.Renderers.Direct2D1_1
             TransformedGeometry transformed = new TransformedGeometry(factory, geometry, transform);
             PathGeometry1 temp = new PathGeometry1(factory);
             // This empty, already-closed path is the neutral operand for the union.
-            temp.Open().Close();
+            using (GeometrySink tempSink = temp.Open())
+                tempSink.Close();
             PathGeometry1 res = new PathGeometry1(factory);
             GeometrySink resSink = res.Open();
 
@@ -285,6 +286,7 @@ namespace GameUtils.Renderers.Direct2D1_1
 
             transformed.Combine(temp, DXCombineMode.Union, flatteningTolerance, resSink);
 
+            transformed.Dispose();
             temp.Dispose();
             sink.Dispose();
             geometry.Dispose();

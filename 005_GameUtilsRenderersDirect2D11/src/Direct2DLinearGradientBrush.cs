@@ -52,11 +52,14 @@ namespace GameUtils.Renderers.Direct2D1_1
                 // point changes made since construction survive the rebuild.
                 properties.StartPoint = brush.StartPoint;
                 properties.EndPoint = brush.EndPoint;
+                float opacity = brush.Opacity;
 
                 brush.Dispose();
-                // Opacity is not copied, so after a stop change it returns to Direct2D's default.
-                brush = new SharpDX.Direct2D1.LinearGradientBrush(target, properties, new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)));
+                // The brush keeps its own reference to the stop collection, which is released here.
+                using (GradientStopCollection collection = new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)))
+                    brush = new SharpDX.Direct2D1.LinearGradientBrush(target, properties, collection);
                 brush.Transform = matrix;
+                brush.Opacity = opacity;
             }
         }
 
@@ -105,7 +108,8 @@ namespace GameUtils.Renderers.Direct2D1_1
             properties.StartPoint = Direct2DHelper.Vector2ToPointF(start);
             properties.EndPoint = Direct2DHelper.Vector2ToPointF(end);
 
-            brush = new SharpDX.Direct2D1.LinearGradientBrush(target, properties, new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)));
+            using (GradientStopCollection collection = new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)))
+                brush = new SharpDX.Direct2D1.LinearGradientBrush(target, properties, collection);
         }
 
         protected override void SetTransform(GameUtils.Math.Matrix2x3 matrix)

@@ -44,15 +44,18 @@ namespace GameUtils.Renderers.Direct2D1_1
 
                 stops = value;
                 RadialGradientBrushProperties properties = new RadialGradientBrushProperties();
-                // The centre and radii are carried over from the old brush. The origin offset and
-                // opacity are not copied, so they return to their defaults after a stop change.
+                // The centre, radii, origin offset and opacity are carried over from the old brush.
                 properties.Center = brush.Center;
                 properties.RadiusX = brush.RadiusX;
                 properties.RadiusY = brush.RadiusY;
+                properties.GradientOriginOffset = brush.GradientOriginOffset;
+                float opacity = brush.Opacity;
                 
                 brush.Dispose();
-                brush = new SharpDX.Direct2D1.RadialGradientBrush(target, properties, new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)));
+                using (GradientStopCollection collection = new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)))
+                    brush = new SharpDX.Direct2D1.RadialGradientBrush(target, properties, collection);
                 brush.Transform = matrix;
+                brush.Opacity = opacity;
             }
         }
 
@@ -129,7 +132,8 @@ namespace GameUtils.Renderers.Direct2D1_1
             properties.RadiusX = radiusX;
             properties.RadiusY = radiusY;
 
-            brush = new SharpDX.Direct2D1.RadialGradientBrush(target, properties, new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)));
+            using (GradientStopCollection collection = new SharpDX.Direct2D1.GradientStopCollection(target, Direct2DHelper.ConvertStops(stops)))
+                brush = new SharpDX.Direct2D1.RadialGradientBrush(target, properties, collection);
         }
         
         protected override void SetTransform(GameUtils.Math.Matrix2x3 matrix)
