@@ -116,8 +116,7 @@ namespace GameUtils.Tests
 
                     // A window shrunk to nothing, as when minimized, keeps the frames coming.
                     session.Form.ClientSize = Size.Empty;
-                    var watch = System.Diagnostics.Stopwatch.StartNew();
-                    EngineSession.WaitUntil(() => watch.ElapsedMilliseconds > 300);
+                    EngineSession.Pump();
                     int frames = session.Renderer.Calls.Count(call => call == "EndRender");
                     EngineSession.WaitUntil(() => session.Renderer.Calls.Count(call => call == "EndRender") > frames + 5);
                 }

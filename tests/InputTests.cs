@@ -77,17 +77,8 @@ namespace GameUtils.Tests
         {
             var form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(100, 80), ClientSize = new Size(240, 120) };
             form.Show();
-            Pump();
+            EngineSession.Pump();
             return form;
-        }
-
-        /// <summary>
-        /// Lets the window handle the X events that have come in.
-        /// </summary>
-        private static void Pump()
-        {
-            var watch = Stopwatch.StartNew();
-            EngineSession.WaitUntil(() => watch.ElapsedMilliseconds > 300);
         }
 
         /// <summary>
@@ -119,7 +110,7 @@ namespace GameUtils.Tests
                 foreach (string action in new[] { "keydown a", "keydown b", "keyup a", "keyup b" })
                 {
                     XDoTool(form, 20, 20, action);
-                    Pump();
+                    EngineSession.Pump();
                 }
 
                 KeyboardState[] states = listener.States;
@@ -133,7 +124,7 @@ namespace GameUtils.Tests
                 handle.Dispose();
                 XDoTool(form, 20, 20, "key c");
                 EngineSession.WaitUntil(() => counts.States.Length > 4);
-                Pump();
+                EngineSession.Pump();
                 Assert.Equal(4, listener.States.Length);
                 keyboard.EndCapture();
             }
@@ -155,7 +146,7 @@ namespace GameUtils.Tests
                 mouse.RegisterListener(listener);
 
                 XDoTool(form, 50, 50, "");
-                Pump();
+                EngineSession.Pump();
                 int before = listener.States.Length;
                 XDoTool(form, 60, 70, "");
                 EngineSession.WaitUntil(() => listener.States.Any(state => state.AbsoluteX == 60 && state.AbsoluteY == 70));

@@ -43,6 +43,15 @@ namespace GameUtils.Tests
         }
 
         /// <summary>
+        /// Lets the window handle the X events that have come in.
+        /// </summary>
+        public static void Pump()
+        {
+            var watch = Stopwatch.StartNew();
+            WaitUntil(() => watch.ElapsedMilliseconds > 300);
+        }
+
+        /// <summary>
         /// Reads the window's client area from the screen.
         /// </summary>
         public Bitmap Capture()
