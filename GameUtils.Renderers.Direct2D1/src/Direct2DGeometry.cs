@@ -216,19 +216,19 @@ namespace GameUtils.Renderers.Direct2D1
             transform.M12 = matrix[1, 0];
             transform.M21 = matrix[0, 1];
             var trans = new TransformedGeometry(factory, this.geometry, transform);
-            var geom2 = new PathGeometry(factory);
-            using (var sink3 = geom2.Open())
-                sink3.Close();
+            var empty = new PathGeometry(factory);
+            using (var emptySink = empty.Open())
+                emptySink.Close();
 
-            var g3 = new PathGeometry(factory);
-            var sink2 = g3.Open();
+            var geom2 = new PathGeometry(factory);
+            var sink2 = geom2.Open();
             sink2.SetFillMode(SharpDX.Direct2D1.FillMode.Winding);
-            trans.Combine(geom2, CombineMode.Union, flatteningTolerance, sink2);
+            trans.Combine(empty, CombineMode.Union, flatteningTolerance, sink2);
             trans.Dispose();
-            geom2.Dispose();
+            empty.Dispose();
             this.sink.Dispose();
             this.geometry.Dispose();
-            this.geometry = g3;
+            this.geometry = geom2;
             this.sink = sink2;
             if (isClosed)
             {

@@ -70,9 +70,9 @@ namespace GameUtils.Renderers.Direct2D1
             }
         }
 
-        public static SharpDX.DirectWrite.FontWeight ConvertFontWeight(GameUtils.Graphics.FontWeight weigth)
+        public static SharpDX.DirectWrite.FontWeight ConvertFontWeight(GameUtils.Graphics.FontWeight weight)
         {
-            switch (weigth)
+            switch (weight)
             {
                 case GameUtils.Graphics.FontWeight.Thin:
                     {

@@ -28,12 +28,12 @@ namespace GameUtils.Renderers.Direct2D1
             }
             set
             {
-                Direct2DTexture t;
+                Direct2DTexture d2dTexture;
                 try
                 {
                     // The object cast lets an incompatible resource type fail as
                     // InvalidCastException, which is rethrown as ArgumentException.
-                    t = (Direct2DTexture)(object)GetResourceData<TextureData>(value);
+                    d2dTexture = (Direct2DTexture)(object)GetResourceData<TextureData>(value);
                 }
                 catch (InvalidCastException e)
                 {
@@ -42,7 +42,7 @@ namespace GameUtils.Renderers.Direct2D1
                 // Assigned only after the cast succeeds, so a rejected texture leaves the current
                 // one in place.
                 texture = value;
-                brush.Bitmap = t.GetBitmap();
+                brush.Bitmap = d2dTexture.GetBitmap();
             }
         }
 
@@ -75,17 +75,17 @@ namespace GameUtils.Renderers.Direct2D1
 
         internal Direct2DTextureBrush(RenderTarget target, Texture texture)
         {
-            Direct2DTexture t;
+            Direct2DTexture d2dTexture;
             try
             {
-                t = (Direct2DTexture)(object)GetResourceData<TextureData>(texture);
+                d2dTexture = (Direct2DTexture)(object)GetResourceData<TextureData>(texture);
             }
             catch (InvalidCastException e)
             {
                 throw new ArgumentException("Diese Texture ist nicht kompatibel.", e);
             }
             this.texture = texture;
-            brush = new BitmapBrush(target, t.GetBitmap());
+            brush = new BitmapBrush(target, d2dTexture.GetBitmap());
         }
 
         protected override void SetTransform(Matrix2x3 matrix)

@@ -82,9 +82,9 @@ namespace GameUtils.Renderers.Direct2D1_1
             {
                 // The texture must come from this renderer; one from another renderer fails the
                 // cast and is reported as an ArgumentException.
-                Direct2DTexture t;
+                Direct2DTexture d2dTexture;
                 try
-                { t = (Direct2DTexture)GetResourceData<TextureData>(value); }
+                { d2dTexture = (Direct2DTexture)GetResourceData<TextureData>(value); }
                 catch (InvalidCastException e)
                 {
                     throw new ArgumentException("Diese Texture ist nicht kompatibel.", e);
@@ -92,7 +92,7 @@ namespace GameUtils.Renderers.Direct2D1_1
                 // The field is assigned only after the cast succeeds, so a rejected texture leaves
                 // the brush unchanged.
                 this.texture = value;
-                brush.Bitmap = t.GetBitmap();
+                brush.Bitmap = d2dTexture.GetBitmap();
             }
         }
 
@@ -114,15 +114,15 @@ namespace GameUtils.Renderers.Direct2D1_1
 
         internal Direct2DTextureBrush(D2D1.RenderTarget target, Graphics.Texture texture)
         {
-            Direct2DTexture t;
+            Direct2DTexture d2dTexture;
             try
-            { t = (Direct2DTexture)GetResourceData<TextureData>(texture); }
+            { d2dTexture = (Direct2DTexture)GetResourceData<TextureData>(texture); }
             catch (InvalidCastException e)
             {
                 throw new ArgumentException("Diese Texture ist nicht kompatibel.", e);
             }
             this.texture = texture;
-            this.brush = new D2D1.BitmapBrush(target, t.GetBitmap());
+            this.brush = new D2D1.BitmapBrush(target, d2dTexture.GetBitmap());
         }
 
         protected override void SetTransform(Matrix2x3 matrix)

@@ -405,50 +405,50 @@ namespace GameUtils.Renderers.Direct2D1_1
 				throw new ArgumentException("Dieses Font-Objekt ist nicht kompatibel.", e);
 			}
 
-			SharpDX.DirectWrite.TextFormat textLayout = d2dFont.GetTextFormat();
+			SharpDX.DirectWrite.TextFormat dwriteFormat = d2dFont.GetTextFormat();
 
 			if (textFormat != null)
 			{
 				switch (textFormat.HorizontalAlignment)
 				{
 					case HorizontalAlignment.Leading:
-						textLayout.TextAlignment = TextAlignment.Leading;
+						dwriteFormat.TextAlignment = TextAlignment.Leading;
 						break;
 					case HorizontalAlignment.Center:
-						textLayout.TextAlignment = TextAlignment.Center;
+						dwriteFormat.TextAlignment = TextAlignment.Center;
 						break;
 					case HorizontalAlignment.Trailing:
-						textLayout.TextAlignment = TextAlignment.Trailing;
+						dwriteFormat.TextAlignment = TextAlignment.Trailing;
 						break;
 				}
 
 				switch (textFormat.VerticalAlignment)
 				{
 					case VerticalAlignment.Top:
-						textLayout.ParagraphAlignment = ParagraphAlignment.Near;
+						dwriteFormat.ParagraphAlignment = ParagraphAlignment.Near;
 						break;
 					case VerticalAlignment.Center:
-						textLayout.ParagraphAlignment = ParagraphAlignment.Center;
+						dwriteFormat.ParagraphAlignment = ParagraphAlignment.Center;
 						break;
 					case VerticalAlignment.Bottom:
-						textLayout.ParagraphAlignment = ParagraphAlignment.Far;
+						dwriteFormat.ParagraphAlignment = ParagraphAlignment.Far;
 						break;
 				}
 
-				textLayout.WordWrapping = textFormat.WordWrapping == WordWrapping.Wrap ? SharpDX.DirectWrite.WordWrapping.Wrap : SharpDX.DirectWrite.WordWrapping.NoWrap;
+				dwriteFormat.WordWrapping = textFormat.WordWrapping == WordWrapping.Wrap ? SharpDX.DirectWrite.WordWrapping.Wrap : SharpDX.DirectWrite.WordWrapping.NoWrap;
 			}
 			else
 			{
-				textLayout.TextAlignment = TextAlignment.Leading;
-				textLayout.ParagraphAlignment = ParagraphAlignment.Near;
-				textLayout.WordWrapping = SharpDX.DirectWrite.WordWrapping.Wrap;
+				dwriteFormat.TextAlignment = TextAlignment.Leading;
+				dwriteFormat.ParagraphAlignment = ParagraphAlignment.Near;
+				dwriteFormat.WordWrapping = SharpDX.DirectWrite.WordWrapping.Wrap;
 			}
 
 			// NoSnap keeps text at fractional positions, which avoids jitter under transforms.
 			// Clip is added only for WordWrapping.Clip, so text that is not wrapped
 			// gets cut off at the rectangle.
 			DrawTextOptions drawTextOptions = textFormat != null && textFormat.WordWrapping == WordWrapping.Clip ? DrawTextOptions.NoSnap | DrawTextOptions.Clip : DrawTextOptions.NoSnap;
-			d2dDeviceContext.DrawText(text, textLayout, Direct2DHelper.ConvertRectangle(rect), d2dBrush, drawTextOptions);
+			d2dDeviceContext.DrawText(text, dwriteFormat, Direct2DHelper.ConvertRectangle(rect), d2dBrush, drawTextOptions);
 		}
 
 		public override void DrawText<T>(string text, Font font, Brush<T> brush, Rectangle rect, TextFormat format = null)
@@ -648,14 +648,14 @@ namespace GameUtils.Renderers.Direct2D1_1
 
 			// The format is changed in place to left/top with no wrapping, so the width measured
 			// is the width of one unwrapped line.
-			SharpDX.DirectWrite.TextFormat textLayout = d2dFont.GetTextFormat();
-			textLayout.ParagraphAlignment = ParagraphAlignment.Near;
-			textLayout.TextAlignment = TextAlignment.Leading;
-			textLayout.WordWrapping = SharpDX.DirectWrite.WordWrapping.NoWrap;
+			SharpDX.DirectWrite.TextFormat dwriteFormat = d2dFont.GetTextFormat();
+			dwriteFormat.ParagraphAlignment = ParagraphAlignment.Near;
+			dwriteFormat.TextAlignment = TextAlignment.Leading;
+			dwriteFormat.WordWrapping = SharpDX.DirectWrite.WordWrapping.NoWrap;
 
 			// With float.MaxValue bounds nothing wraps or clips, so Metrics give the natural size
 			// of the text.
-			using (TextLayout layout = new TextLayout(textFactory, text, textLayout, float.MaxValue, float.MaxValue))
+			using (TextLayout layout = new TextLayout(textFactory, text, dwriteFormat, float.MaxValue, float.MaxValue))
 				return new Vector2(layout.Metrics.Width, layout.Metrics.Height);
 		}
 

@@ -145,17 +145,17 @@ namespace GameUtils.Renderers.Direct2D1_1
             temp.AddRange(points);
             points = temp.ToArray();
 
-            Vector2[] vs = new Vector2[points.Length];
+            Vector2[] tangents = new Vector2[points.Length];
 
             // Each inner tangent is d times the chord between its neighbours. For neighbours (0,0)
             // and (4,2) with d = 0.5, the tangent is (2,1).
             for (int i = 1; i < points.Length - 1; i++)
-                vs[i] = d * (points[i + 1] - points[i - 1]);
+                tangents[i] = d * (points[i + 1] - points[i - 1]);
 
             // Endpoint tangents use their single adjacent chord, because there is no neighbour on
             // the outer side.
-            vs[0] = d * (points[1] - points[0]);
-            vs[points.Length - 1] = d * (points[points.Length - 1] - points[points.Length - 2]);
+            tangents[0] = d * (points[1] - points[0]);
+            tangents[points.Length - 1] = d * (points[points.Length - 1] - points[points.Length - 2]);
 
             BezierSegment[] segments = new BezierSegment[points.Length - 1];
 
@@ -164,8 +164,8 @@ namespace GameUtils.Renderers.Direct2D1_1
                 BezierSegment s = new BezierSegment();
                 // Hermite-to-Bezier conversion: each control point lies one third of the tangent
                 // away from its endpoint.
-                Vector2 v1 = points[i] + vs[i] / 3f;
-                Vector2 v2 = points[i + 1] - vs[i + 1] / 3f;
+                Vector2 v1 = points[i] + tangents[i] / 3f;
+                Vector2 v2 = points[i + 1] - tangents[i + 1] / 3f;
 
                 s.Point1 = new SharpDX.Vector2(v1.X, v1.Y);
                 s.Point2 = new SharpDX.Vector2(v2.X, v2.Y);
@@ -194,7 +194,7 @@ namespace GameUtils.Renderers.Direct2D1_1
                 throw new ArgumentException("Dieses Geometry-Objekt ist nicht kompatibel.", ex);
             }
 
-            PathGeometry1 left = d2dGeometry.Geometry;
+            PathGeometry1 inGeometry = d2dGeometry.Geometry;
             PathGeometry1 res = new PathGeometry1(factory);
             GeometrySink resSink = res.Open();
 
@@ -205,7 +205,7 @@ namespace GameUtils.Renderers.Direct2D1_1
             sink.Close();
             // The combine mode is cast directly, so the library's combine mode enum must share
             // Direct2D's numeric values.
-            this.geometry.Combine(left, (DXCombineMode)combineMode, flatteningTolerance, resSink);
+            this.geometry.Combine(inGeometry, (DXCombineMode)combineMode, flatteningTolerance, resSink);
 
             sink.Dispose();
             this.geometry.Dispose();

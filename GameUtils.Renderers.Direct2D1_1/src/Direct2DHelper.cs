@@ -83,10 +83,10 @@ namespace GameUtils.Renderers.Direct2D1_1
             }
         }
 
-        public static DWrite.FontWeight ConvertFontWeight(FontWeight weigth)
+        public static DWrite.FontWeight ConvertFontWeight(FontWeight weight)
         {
             // Unknown weights map to Normal.
-            switch (weigth)
+            switch (weight)
             {
                 case FontWeight.Thin:
                     return DWrite.FontWeight.Thin;

@@ -167,7 +167,7 @@ namespace GameUtils.Renderers.Gdi
         /// <summary>
         /// Modes not listed fall back to the GDI+ default interpolation.
         /// </summary>
-        public static G.Drawing2D.InterpolationMode ConvertInterpolytionMode(GameUtils.Graphics.InterpolationMode mode)
+        public static G.Drawing2D.InterpolationMode ConvertInterpolationMode(GameUtils.Graphics.InterpolationMode mode)
         {
             switch (mode)
             {

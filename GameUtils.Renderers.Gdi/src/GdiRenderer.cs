@@ -497,7 +497,7 @@ namespace GameUtils.Renderers.Gdi
                 throw new ArgumentException("Diese Texture ist nicht kompatibel.", ex);
             }
 
-            device.InterpolationMode = GdiHelper.ConvertInterpolytionMode(interpolationMode);
+            device.InterpolationMode = GdiHelper.ConvertInterpolationMode(interpolationMode);
             // Opacity is clamped to 0..1; values of 1 or more take the fast path.
             opacity = MathHelper.Clamp(opacity, 0f, 1f);
             // At full opacity the plain DrawImage overload is used, which skips building a colour

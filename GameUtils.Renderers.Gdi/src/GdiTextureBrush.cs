@@ -28,11 +28,11 @@ namespace GameUtils.Renderers.Gdi {
             get { return this.texture; }
             set {
                 if (value == null) { throw new ArgumentNullException("value"); }
-                GdiTexture gdiBitmap;
+                GdiTexture gdiTexture;
                 try {
                     // A texture from another renderer fails this cast and is reported as an
                     // argument error instead.
-                    gdiBitmap = (GdiTexture)this.GetResourceData(value);
+                    gdiTexture = (GdiTexture)this.GetResourceData(value);
                 }
                 catch (InvalidCastException ex) {
                     throw new ArgumentException("Diese Texture ist nicht kompatibel.",ex);
@@ -44,7 +44,7 @@ namespace GameUtils.Renderers.Gdi {
                 this.bmp.Dispose();
                 // The copy takes the new texture's size so that the whole image is redrawn into
                 // it.
-                this.bmp = new Bitmap(gdiBitmap.GetBitmap().Width, gdiBitmap.GetBitmap().Height);
+                this.bmp = new Bitmap(gdiTexture.GetBitmap().Width, gdiTexture.GetBitmap().Height);
                 this.brush = CreateBrush();
             }
         }
@@ -121,15 +121,15 @@ namespace GameUtils.Renderers.Gdi {
 
         #region Initializing
         internal GdiTextureBrush(Texture texture) {
-            GdiTexture gdiBitmap;
+            GdiTexture gdiTexture;
             try {
-                gdiBitmap = (GdiTexture)this.GetResourceData(texture);
+                gdiTexture = (GdiTexture)this.GetResourceData(texture);
             }
             catch (InvalidCastException ex) {
                 throw new ArgumentException("Diese Texture ist nicht kompatibel.",ex);
             }
             this.texture = texture;
-            this.bmp = new Bitmap(gdiBitmap.GetBitmap().Width, gdiBitmap.GetBitmap().Height);
+            this.bmp = new Bitmap(gdiTexture.GetBitmap().Width, gdiTexture.GetBitmap().Height);
             this.opacity = 1.0f;
             this.brush = this.CreateBrush();
          }

@@ -44,7 +44,7 @@ namespace GameUtils.Input.DefaultDevices
 		private DirectInput input;
 		private SharpDX.DirectInput.Keyboard keyboard;
 		private AutoResetEvent eventHandle;
-		private Thread t;
+		private Thread thread;
 		private bool capture;
 		private LinkedList<IInputListener<KeyboardState>> listeners;
 
@@ -84,7 +84,7 @@ namespace GameUtils.Input.DefaultDevices
 			keyboard.Acquire();
 
 			capture = true;
-			t = new Thread(new ThreadStart(() =>
+			thread = new Thread(new ThreadStart(() =>
 			{
 				while (capture)
 				{
@@ -104,7 +104,7 @@ namespace GameUtils.Input.DefaultDevices
 					}
 				}
 			}));
-			t.Start();
+			thread.Start();
 		}
 		/// <summary>
 		/// Terminates the thread that waits for keyboard events.
@@ -117,7 +117,7 @@ namespace GameUtils.Input.DefaultDevices
 			eventHandle.Set();
 			// Join waits for the thread to exit before unacquiring and disposing the handle it
 			// waits on.
-			t.Join();
+			thread.Join();
 			keyboard.Unacquire();
 			eventHandle.Dispose();
 			eventHandle = null;

@@ -54,7 +54,7 @@ namespace GameUtils.Input.DefaultDevices
 		private SharpDX.DirectInput.DirectInput input;
 		private SharpDX.DirectInput.Mouse mouse;
 		private AutoResetEvent eventHandle;
-		private Thread t;
+		private Thread thread;
 		private bool capture;
 		private IntPtr surfaceHandle;
 		private LinkedList<IInputListener<MouseState>> listeners;
@@ -106,7 +106,7 @@ namespace GameUtils.Input.DefaultDevices
 			mouse.Acquire();
 
 			capture = true;
-			t = new Thread(new ThreadStart(() =>
+			thread = new Thread(new ThreadStart(() =>
 			{
 				// Reads before waiting, so one state is always delivered on start, and after
 				// EndCapture's Set one more state is read and sent before the loop ends.
@@ -143,7 +143,7 @@ namespace GameUtils.Input.DefaultDevices
 					eventHandle.WaitOne();
 				} while (capture);
 			}));
-			t.Start();
+			thread.Start();
 		}
 		/// <summary>
 		/// Terminates the thread that waits for mouse events.
@@ -154,7 +154,7 @@ namespace GameUtils.Input.DefaultDevices
 			// handle is disposed.
 			capture = false;
 			eventHandle.Set();
-			t.Join();
+			thread.Join();
 			mouse.Unacquire();
 			eventHandle.Dispose();
 			eventHandle = null;
