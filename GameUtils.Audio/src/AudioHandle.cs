@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 
 namespace GameUtils.Audio
 {
@@ -11,38 +10,10 @@ namespace GameUtils.Audio
         //
         //--------------------------------------------------------------------------------
 
-        private EventHandler playbackStopped;
-
         /// <summary>
-        /// Both accessors use a lock-free compare-and-swap loop. When another thread replaces the
-        /// delegate between the read and the swap, the loop retries with the new value, so no
-        /// subscription or removal is lost.
+        /// Raised when playback stops. Handlers may be added and removed from any thread.
         /// </summary>
-        public event EventHandler PlaybackStopped
-        {
-            add
-            {
-                EventHandler eventHandler = playbackStopped;
-
-                EventHandler eventHandler_;
-                do
-                {
-                    eventHandler_ = eventHandler;
-                    eventHandler = Interlocked.CompareExchange(ref playbackStopped, (EventHandler)Delegate.Combine(eventHandler_, value), eventHandler_);
-                } while (eventHandler != eventHandler_);
-            }
-            remove
-            {
-                EventHandler eventHandler = playbackStopped;
-
-                EventHandler eventHandler_;
-                do
-                {
-                    eventHandler_ = eventHandler;
-                    eventHandler = Interlocked.CompareExchange(ref playbackStopped, (EventHandler)Delegate.Remove(eventHandler_, value), eventHandler_);
-                } while (eventHandler != eventHandler_);
-            }
-        }
+        public event EventHandler PlaybackStopped;
 
         /// <summary>
         /// The field is copied to a local first, so a removal on another thread between the null
@@ -50,7 +21,7 @@ namespace GameUtils.Audio
         /// </summary>
         protected virtual void OnPlaybackStopped(EventArgs e)
         {
-            var handler = playbackStopped;
+            var handler = PlaybackStopped;
 
             if (handler != null)
             {

@@ -28,12 +28,9 @@ using DWriteTextAlignment = SharpDX.DirectWrite.TextAlignment;
 using DWriteTextLayout = SharpDX.DirectWrite.TextLayout;
 using DWriteWordWrapping = SharpDX.DirectWrite.WordWrapping;
 using DWriteParagraphAlignment = SharpDX.DirectWrite.ParagraphAlignment;
-using FontData = GameUtils.Graphics.Data.FontData;
 using Geometry = GameUtils.Graphics.Geometry;
-using GeometryData = GameUtils.Graphics.Data.GeometryData;
 using HorizontalAlignment = GameUtils.Graphics.HorizontalAlignment;
 using InterpolationMode = GameUtils.Graphics.InterpolationMode;
-using TextureData = GameUtils.Graphics.Data.TextureData;
 using VerticalAlignment = GameUtils.Graphics.VerticalAlignment;
 using WordWrapping = GameUtils.Graphics.WordWrapping;
 
@@ -401,7 +398,7 @@ namespace GameUtils.Renderers.Direct2D1
             Direct2DFont d2dFont;
             try
             {
-                d2dFont = (Direct2DFont)GetResourceData((Graphics.Resource<FontData>)font);
+                d2dFont = (Direct2DFont)GetResourceData(font);
             }
             catch (InvalidCastException ex)
             {
@@ -485,7 +482,7 @@ namespace GameUtils.Renderers.Direct2D1
             Direct2DTexture d2dTexture;
             try
             {
-                d2dTexture = (Direct2DTexture)GetResourceData((Graphics.Resource<TextureData>)texture);
+                d2dTexture = (Direct2DTexture)GetResourceData(texture);
             }
             catch (InvalidCastException ex)
             {
@@ -530,7 +527,7 @@ namespace GameUtils.Renderers.Direct2D1
             Direct2DGeometry d2dGeometry;
             try
             {
-                d2dGeometry = (Direct2DGeometry)GetResourceData((Graphics.Resource<GeometryData>)geometry);
+                d2dGeometry = (Direct2DGeometry)GetResourceData(geometry);
             }
             catch (InvalidCastException ex)
             {
@@ -565,7 +562,7 @@ namespace GameUtils.Renderers.Direct2D1
             Direct2DGeometry d2dGeometry;
             try
             {
-                d2dGeometry = (Direct2DGeometry)GetResourceData((Graphics.Resource<GeometryData>)geometry);
+                d2dGeometry = (Direct2DGeometry)GetResourceData(geometry);
             }
             catch (InvalidCastException ex)
             {
@@ -584,7 +581,7 @@ namespace GameUtils.Renderers.Direct2D1
             Direct2DGeometry d2dGeometry;
             try
             {
-                d2dGeometry = (Direct2DGeometry)GetResourceData((Graphics.Resource<GeometryData>)geometry);
+                d2dGeometry = (Direct2DGeometry)GetResourceData(geometry);
             }
             catch (InvalidCastException ex)
             {
@@ -669,7 +666,7 @@ namespace GameUtils.Renderers.Direct2D1
             Direct2DFont d2dFont;
             try
             {
-                d2dFont = (Direct2DFont)GetResourceData((Graphics.Resource<FontData>)font);
+                d2dFont = (Direct2DFont)GetResourceData(font);
             }
             catch (InvalidCastException ex)
             {

@@ -43,8 +43,7 @@ namespace GameUtils.Renderers.Direct2D1
 
         public static Ellipse GraphicsEllipseToD2DEllipse(GameUtils.Math.Ellipse ellipse)
         {
-            var center = ellipse.Center;
-            return new Ellipse(new Vector2(center.X, ellipse.Center.Y), ellipse.RadiusX, ellipse.RadiusY);
+            return new Ellipse(new Vector2(ellipse.Center.X, ellipse.Center.Y), ellipse.RadiusX, ellipse.RadiusY);
         }
 
         public static SharpDX.DirectWrite.FontStyle ConvertFontStyle(GameUtils.Graphics.FontStyle style)

@@ -16,7 +16,7 @@ namespace GameUtils.Renderers.Direct2D1
             return bmp;
         }
 
-        protected unsafe override int Width
+        protected override int Width
         {
             get
             {
@@ -24,7 +24,7 @@ namespace GameUtils.Renderers.Direct2D1
             }
         }
 
-        protected unsafe override int Height
+        protected override int Height
         {
             get
             {
@@ -39,7 +39,7 @@ namespace GameUtils.Renderers.Direct2D1
             {
                 System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height);
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
-                void* rawSource = (uint*)bitmapData.Scan0;
+                uint* rawSource = (uint*)bitmapData.Scan0;
                 for (int i = 0; i < bitmap.Width * bitmap.Height; i++)
                 {
                     Byte* ptr = (Byte*)rawSource;
@@ -47,7 +47,7 @@ namespace GameUtils.Renderers.Direct2D1
                     s.Write(ptr[1]);
                     s.Write(ptr[0]);
                     s.Write(ptr[3]);
-                    rawSource = (uint*)rawSource + 1;
+                    rawSource++;
                 }
                 bitmap.UnlockBits(bitmapData);
                 s.Position = 0;

@@ -31,9 +31,9 @@ namespace GameUtils.Renderers.Direct2D1
                 Direct2DTexture d2dTexture;
                 try
                 {
-                    // The object cast lets an incompatible resource type fail as
-                    // InvalidCastException, which is rethrown as ArgumentException.
-                    d2dTexture = (Direct2DTexture)(object)GetResourceData<TextureData>(value);
+                    // A texture from another renderer fails the cast as InvalidCastException,
+                    // which is rethrown as ArgumentException.
+                    d2dTexture = (Direct2DTexture)GetResourceData<TextureData>(value);
                 }
                 catch (InvalidCastException e)
                 {
@@ -78,7 +78,7 @@ namespace GameUtils.Renderers.Direct2D1
             Direct2DTexture d2dTexture;
             try
             {
-                d2dTexture = (Direct2DTexture)(object)GetResourceData<TextureData>(texture);
+                d2dTexture = (Direct2DTexture)GetResourceData<TextureData>(texture);
             }
             catch (InvalidCastException e)
             {

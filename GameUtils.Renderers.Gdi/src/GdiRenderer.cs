@@ -213,7 +213,7 @@ namespace GameUtils.Renderers.Gdi
                     do
                     {
                         elapsed = sw.Elapsed;
-                    } while (elapsed.TotalMilliseconds < 16.666666666666668);
+                    } while (elapsed.TotalMilliseconds < 1000.0 / 60);
                 }
 
                 forceImmediatelyDraw = false;
@@ -699,14 +699,10 @@ namespace GameUtils.Renderers.Gdi
                 throw new ArgumentException("Dieses Font-Objekt ist nicht kompatibel.", ex);
             }
 
-            Vector2 ret;
-
             // TextRenderer measures with GDI, not GDI+, so the result can differ slightly from
             // what DrawString or the glyph-path route actually draws.
             Size s = TextRenderer.MeasureText(text, gdiFont.GetFont());
-            ret = new Vector2(s.Width, s.Height);
-            
-            return ret;
+            return new Vector2(s.Width, s.Height);
         }
 
         /// <summary>

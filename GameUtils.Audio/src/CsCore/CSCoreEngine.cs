@@ -49,7 +49,7 @@ namespace GameUtils.Audio.CsCore
         public override AudioHandle CreateHandle(Stream stream)
         {
             // The codec is picked from the stream content alone, because no file name is given.
-            var source = CodecFactory.Instance.GetCodec((object)null, stream);
+            var source = CodecFactory.Instance.GetCodec(null, stream);
             var soundOut = CreateSoundOut(ref source);
 
             return new CSCoreHandle(soundOut, source);

@@ -94,8 +94,7 @@ namespace GameUtils.Input.DefaultDevices
 					if (capture)
 					{
 						SharpDX.DirectInput.KeyboardState inputState = keyboard.GetCurrentState();
-						var pressedKeys = inputState.PressedKeys;
-						var state = new KeyboardState(pressedKeys.Select((key, index) => (Key)key).ToArray());
+						var state = new KeyboardState(inputState.PressedKeys.ToArray());
 						// Listeners run on the capture thread; the list is locked, so registering
 						// or detaching during capture waits for this loop.
 						lock (listeners)
